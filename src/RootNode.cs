@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// The root of the node tree, the class the host starts (in Unity the first scene holds it). It
+/// shows the states of the start in turn: when one closes, the next one is shown.
+/// </summary>
+public class RootNode : ControlNode
+{
+    private static readonly string[] StartSequence = { "StateGameMenuInit" };
+
+    /// <summary>The state shown first. Later states of the start follow it.</summary>
+    public string FirstState = StartSequence[0];
+
+    public override void Awake()
+    {
+        base.Awake();
+        Root = this;
+    }
+
+    private void Start()
+    {
+        Show(FirstState);
+    }
+
+    private void Show(string stateName)
+    {
+        System.Type type = typeof(RootNode).Assembly.GetType(stateName);
+        if (type == null || !typeof(State).IsAssignableFrom(type))
+        {
+            Log.Error(LogCat.STATE, "No state named " + stateName);
+            return;
+        }
+        AddChild(GetNode(type));
+    }
+
+    public override void ChildClosed(ControlNode child)
+    {
+        int index = System.Array.IndexOf(StartSequence, child.GetType().Name);
+        if (index >= 0 && index + 1 < StartSequence.Length)
+        {
+            Show(StartSequence[index + 1]);
+        }
+    }
+}
