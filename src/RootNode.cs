@@ -1,4 +1,4 @@
-using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// The root of the node tree, the class the host starts (in Unity the first scene holds it). It
@@ -24,7 +24,7 @@ public class RootNode : ControlNode
 
     private void Show(string stateName)
     {
-        System.Type type = typeof(RootNode).Assembly.GetType(stateName);
+        System.Type type = System.AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(stateName)).FirstOrDefault(found => found != null);
         if (type == null || !typeof(State).IsAssignableFrom(type))
         {
             Log.Error(LogCat.STATE, "No state named " + stateName);
