@@ -163,6 +163,12 @@ namespace UnityEngine
             return gameObject.GetComponentInParent<T>();
         }
 
+        // This object's components and those of every object below it, in hierarchy order.
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponents<T>().Concat(transform.children.SelectMany(c => c.GetComponentsInChildren<T>())).ToArray();
+        }
+
         public void SendMessage(string methodName, object value)
         {
             gameObject.SendMessage(methodName, value);
