@@ -1,0 +1,118 @@
+using System;
+using System.Reflection;
+using C;
+using G;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Game modes run as the race loop runs them: a mode over a racer, stepped once per tick.</summary>
+    public class GameplayTests
+    {
+        /// <summary>A racer of 10 ticks a second (replayed events lag 3 ticks), with (tick, code, value) events.</summary>
+        private static T Race<T>(T mode, params int[] events) where T : CT
+        {
+            mode.nI = new c.cJ(10, 10);
+            for (int i = 0; i < events.Length; i += 3)
+            {
+                mode.nI.qV.a().LN.Add(events[i], events[i + 1], events[i + 2]);
+            }
+            return mode;
+        }
+
+        private static void Steps(CT mode, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                mode.Step();
+            }
+        }
+
+        private static void Vec(GD v, double x, double y, double z)
+        {
+            Assert.Equal(new[] { x, y, z }, new[] { v.A(0), v.A(1), v.A(2) }, (a, b) => Math.Abs(a - b) < 1e-9);
+        }
+
+        [Theory]
+        [InlineData(null, 0)]
+        [InlineData("other, aif", 33)]
+        public void ReplaySteeringReplaysTheRecordedInputBehindTheRacer(string features, int flagged)
+        {
+            Environment.SetEnvironmentVariable("GAME_FEATURES", features);
+            try
+            {
+                Cw mode = Race(new Cw(), 2, 0, 11, 2, 4, 44, 2, 2, 22, 2, 3, 33, 4, 1, 50);
+                Steps(mode, 5);
+                Assert.Equal(new[] { 0, 109 }, new[] { mode.NZ, mode.NY });
+                Steps(mode, 1);
+                Assert.Equal(new[] { 11, 44, 22, flagged, 133 }, new[] { mode.NZ, mode.Ny, mode.NX, mode.Nx, mode.NY });
+                Steps(mode, 2);
+                Assert.Equal(174 + 50, mode.NY);
+
+                CT.Cu saved = mode.A();
+                saved.a(mode);
+                Steps(mode, 2);
+                mode.nI.qV.a().LN.Add(5, 0, 99);
+                saved.A(mode);
+                Steps(mode, 1);
+                Assert.Equal(new[] { 11, 220 + 50 }, new[] { mode.NZ, mode.NY });
+                mode.nI.qV.a().LN.Add(5, 0, 99);
+                Steps(mode, 1);
+                Assert.Equal(99, mode.NZ);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_FEATURES", null);
+            }
+        }
+
+        [Theory]
+        [InlineData(false, 3)]
+        [InlineData(true, 5)]
+        public void RewindMarkerCrashesUnlessRewindingIsAllowed(bool allowed, int ticks)
+        {
+            Cw mode = Race(new Cw { NS = allowed }, 0, 255, 0);
+            Steps(mode, 5);
+            Assert.Equal(!allowed, mode.IsCrashed);
+            Assert.Equal(!allowed, mode.IsOver);
+            Assert.Equal(ticks, mode.nI.F());
+        }
+
+        [Theory]
+        [InlineData(5000, 1000)]
+        [InlineData(-5000, -1000)]
+        public void SteerIsClampedToFullLock(int offset, int steer)
+        {
+            Cw mode = Race(new Cw(), 0, 1, offset);
+            Steps(mode, 4);
+            Assert.Equal(steer, mode.NY);
+        }
+
+        [Fact]
+        public void BindingJointPlacesTheMountAndFollowsThePads()
+        {
+            c.ce first = new c.ce { QK = { pw = new GD(0, 0.5, 2) } };
+            c.ce second = new c.ce { QK = { pw = new GD(0, 0.3, -2) } };
+            c.ce main = new c.ce { QK = { pw = new GD(1, 2, 3) }, QT = new GD(0, 5, 0), Qm = new GD(10, 0, 0) };
+            Cy joint = new Cy(first, second, main, new c.cF { Qy = new GD(0, 0, 1) });
+            c.cB pad = (c.cB)typeof(Cy).GetField("firstPad", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(joint);
+            Vec(joint.pd, -1, 3.1, -3);
+            Vec(joint.pD, 9, 3.1, -4);
+            Vec(pad.pD, 0, 0.5, 2);
+            Assert.Equal(new[] { double.MaxValue, 0.05, 0.01 }, new[] { joint.pe[3], pad.pe[0], pad.pe[3] });
+
+            joint.A(new J.Jp());
+            Vec(pad.pD, 0, -0.01, 2);
+            Vec(first.QK.pw, 0, 0.5, 2);
+            Vec(joint.pd, -1, 3.56, -3);
+            joint.Oj = false;
+            joint.A(new J.Jp());
+            Vec(joint.pd, -1, 3.1, -3);
+
+            joint.A(true);
+            joint.a(false);
+            Assert.True(pad.pB);
+            Assert.False(joint.pB);
+        }
+    }
+}
