@@ -33,6 +33,22 @@ public class State : ControlNode
     /// <summary>The root widget of the GUI loaded for this state, if any.</summary>
     public Control RootControl { get; protected set; }
 
+    /// <summary>Takes a layout read for this state (its fields already bound) as its GUI.</summary>
+    protected void Load(Control root)
+    {
+        RootControl = root;
+    }
+
+    protected void SetupWidgets(Control root)
+    {
+        Load(root);
+    }
+
+    protected void Init(Control root)
+    {
+        Load(root);
+    }
+
     public static T Get<T>() where T : ControlNode
     {
         return GetNode<T>();
@@ -284,8 +300,11 @@ public class State : ControlNode
         ag();
     }
 
+    /// <summary>Draws the loaded GUI; it takes no input while a modal child is shown.</summary>
     public virtual void ag()
     {
+        UnityEngine.GUI.enabled = !IsDisabledByModalState;
         RootControl?.Draw();
+        UnityEngine.GUI.enabled = true;
     }
 }

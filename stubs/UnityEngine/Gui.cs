@@ -61,6 +61,9 @@ namespace UnityEngine
 
         private static string frameClick;
 
+        /// <summary>True in the frame that the host clicked, whatever it clicked.</summary>
+        internal static bool touched;
+
         internal static readonly Dictionary<string, string> pendingTyping = new Dictionary<string, string>();
 
         public static bool enabled { get; set; } = true;
@@ -73,6 +76,7 @@ namespace UnityEngine
             drawing = new List<string>();
             pendingClick = null;
             frameClick = null;
+            touched = false;
             pendingTyping.Clear();
             enabled = true;
         }
@@ -81,6 +85,7 @@ namespace UnityEngine
         {
             drawing = new List<string>();
             frameClick = pendingClick;
+            touched = pendingClick != null;
             pendingClick = null;
             enabled = true;
         }
@@ -89,6 +94,7 @@ namespace UnityEngine
         {
             lines = drawing;
             frameClick = null;
+            touched = false;
             pendingTyping.Clear();
         }
 
@@ -109,6 +115,18 @@ namespace UnityEngine
         public static bool Button(Rect position, string text)
         {
             drawing.Add("[" + text + "]");
+            return Pressed(text);
+        }
+
+        /// <summary>Draws "[x] text" or "[ ] text"; pressing it flips the value returned.</summary>
+        public static bool Toggle(Rect position, bool value, string text)
+        {
+            drawing.Add((value ? "[x] " : "[ ] ") + text);
+            return Pressed(text) ? !value : value;
+        }
+
+        private static bool Pressed(string text)
+        {
             if (!enabled || frameClick == null || frameClick != text)
             {
                 return false;
@@ -149,6 +167,15 @@ namespace UnityEngine
             }
             drawing.Add("{" + id + ": " + text + "}");
             return text;
+        }
+    }
+
+    public static class Input
+    {
+        /// <summary>True for button 0 while the frame's GUI is drawn, in a frame that the host clicked.</summary>
+        public static bool GetMouseButtonUp(int button)
+        {
+            return button == 0 && GUI.touched;
         }
     }
 
