@@ -9,7 +9,7 @@ using UnityEngine;
 using ProtoBuf;
 
 [XmlTypeAttribute("AssetBundle")]
-[ProtoContract(IdForParent=1000)]
+[ProtoContract]
 public class XmlAppAssetBundle : XmlAppBundle {
     [ProtoMember(1), XmlArray("Files"), XmlArrayItem("Directory")]
     public XmlAppAssetBundleDirectory[] Directories;
@@ -26,7 +26,7 @@ public class XmlAppAssetBundleDirectory {
 /// <summary>
 /// Must stay distinct from the 1000 used by XmlAppAssetBundle.
 /// </summary>
-[ProtoContract(IdForParent=1001)]
+[ProtoContract]
 [XmlTypeAttribute("DlcBundle")]
 public class XmlAppDlcBundle : XmlAppBundle {
 }

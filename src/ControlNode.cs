@@ -16,7 +16,7 @@ public class MagicBehaviour : MonoBehaviour
 /// A node of the game's tree of managers and states. Each node sits on its own GameObject below the
 /// root; a parent keeps its children, and messages reach every enabled node.
 /// </summary>
-public class ControlNode : MagicBehaviour
+public partial class ControlNode : MagicBehaviour
 {
     private ControlNode parent;
 

@@ -5,7 +5,7 @@ using Magic.Gui.Unity.Controls;
 /// base runs the enter hooks. Closing disables it, runs the leave hooks and tells the parent. Each
 /// frame an enabled state updates and draws.
 /// </summary>
-public class State : ControlNode
+public partial class State : ControlNode
 {
     private bool lateEnablePending;
 

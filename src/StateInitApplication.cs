@@ -101,7 +101,7 @@ public class StateInitApplication : State
                 A(State.ar<MessagePopup>(), new global::e.H(messageException.Message), messageException);
                 return;
             }
-            catch (C popupException)
+            catch (global::e.C popupException)
             {
                 State.A<ExceptionMessagePopup>(new global::e.H(popupException.Message), popupException);
                 return;

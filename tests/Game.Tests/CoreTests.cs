@@ -43,12 +43,14 @@ namespace Game.Tests
     public class MenuTests : World
     {
         [Fact]
-        public void StartShowsMenuInitWhichHandsOverToTheMainMenu()
+        public void StartShowsAppInitThenMenuInitWhichHandsOverToTheMainMenu()
         {
             RootNode root = new GameObject("Root").AddComponent<RootNode>();
             Frames();
-            StateGameMenuInit init = State.Get<StateGameMenuInit>();
             Assert.Same(root, ControlNode.aFD);
+            Assert.Same(root, State.Get<StateInitApplication>().Parent);
+            State.Get<StateInitApplication>().Finish();
+            StateGameMenuInit init = State.Get<StateGameMenuInit>();
             Assert.Same(root, init.Parent);
             Assert.True(init.enabled);
             Assert.Same(init, State.Get<StateGameMenuMain>().Parent);

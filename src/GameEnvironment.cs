@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+
+/// <summary>
+/// The settings of the game, read from environment variables in this one place (README lists
+/// each). A variable that is not set gives the default.
+/// </summary>
+public static partial class GameEnvironment
+{
+    public static string Get(string name, string fallback)
+    {
+        return Environment.GetEnvironmentVariable(name) ?? fallback;
+    }
+
+    /// <summary>Base URL of the update server, without a trailing slash.</summary>
+    public static string UpdateBaseUrl
+    {
+        get { return Get("GAME_UPDATE_URL", "http://127.0.0.1:8642/update").TrimEnd('/'); }
+    }
+
+    public static MagicBuildTarget BuildTarget
+    {
+        get { return (MagicBuildTarget)Enum.Parse(typeof(MagicBuildTarget), Get("GAME_BUILD_TARGET", "StandaloneLinux")); }
+    }
+
+    /// <summary>The package id; its template is the part before the last dot.</summary>
+    public static string PackageId
+    {
+        get { return Get("GAME_PACKAGE", "ski.standard"); }
+    }
+
+    public static string Revision
+    {
+        get { return Get("GAME_REVISION", "1200"); }
+    }
+
+    public static bool Development
+    {
+        get { return Get("GAME_DEVELOPMENT", "0") == "1"; }
+    }
+
+    /// <summary>Comma-separated FeatureFlag names; by default only the local track calendar.</summary>
+    public static bool IsFeatureEnabled(FeatureFlag flag)
+    {
+        return Get("GAME_FEATURES", "LocalTrackActivation").Split(',').Select(s => s.Trim()).Contains(flag.ToString());
+    }
+}
+
+public enum FeatureFlag
+{
+    LocalTrackActivation,
+    EnableAllGroupTracks,
+}
+
+public static partial class AppDiagnostics
+{
+    public static bool IsFeatureEnabled(FeatureFlag flag)
+    {
+        return GameEnvironment.IsFeatureEnabled(flag);
+    }
+}
+
+public static class GlobalSettings
+{
+    public static bool DEVELOPMENT
+    {
+        get { return GameEnvironment.Development; }
+    }
+}
