@@ -13,7 +13,7 @@ namespace UnityEngine
 
         private string objectName;
 
-        public string name
+        public virtual string name
         {
             get { return objectName ?? GetType().Name; }
             set { objectName = value; }
@@ -142,6 +142,13 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
 
         public Transform transform { get { return gameObject.transform; } }
+
+        /// <summary>A component has the name of its game object.</summary>
+        public override string name
+        {
+            get { return gameObject != null ? gameObject.name : base.name; }
+            set { if (gameObject != null) gameObject.name = value; else base.name = value; }
+        }
 
         public T GetComponent<T>()
         {

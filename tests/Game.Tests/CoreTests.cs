@@ -50,6 +50,7 @@ namespace Game.Tests
             Assert.Same(root, ControlNode.aFD);
             Assert.Same(root, State.Get<StateInitApplication>().Parent);
             State.Get<StateInitApplication>().Finish();
+            Frames();
             StateGameMenuInit init = State.Get<StateGameMenuInit>();
             Assert.Same(root, init.Parent);
             Assert.True(init.enabled);
