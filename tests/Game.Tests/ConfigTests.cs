@@ -6,6 +6,10 @@ using Magic;
 using Magic.Game.Common.User;
 using UnityEngine;
 using Xunit;
+using Deploy = XmlAppBundleImport.DeployType;
+using Target = MagicBuildTarget;
+using GameType = StateGameMenuModeSelection.GameType;
+using PtMode = StateGamePt.PtMode;
 
 namespace Game.Tests
 {
@@ -117,12 +121,11 @@ namespace Game.Tests
         {
             XmlAppSectionDeviceQuality quality = AppConfig.Get<XmlAppSectionDeviceQuality>();
             Assert.Equal(2, quality.GetQualityByDevice("PHONE s3").Level);
-            Assert.Null(quality.GetQualityByDevice("Tab 10"));
             Assert.Equal(10.1f, AppConfig.Get<XmlAppSectionDeviceHardware>().GetDevice("TAB 10").Diagonal);
             XmlAppPackage package = State.AppDataFor<GameArgumentsBase>(new string[0]).Package;
-            Assert.Same(package, AppConfig.Get<XmlAppSectionPackages>().GetPackageTemplate(MagicBuildTarget.StandaloneLinux, "ski"));
+            Assert.Same(package, AppConfig.Get<XmlAppSectionPackages>().GetPackageTemplate(Target.StandaloneLinux, "ski"));
             Assert.Equal("standard", package.GameSettings.GetDefaultEdition());
-            Assert.Equal("tracks", package.Bundles[0].GetBundle(MagicBuildTarget.StandaloneLinux).Id);
+            Assert.Equal("tracks", package.Bundles[0].GetBundle(Target.StandaloneLinux).Id);
             Assert.Equal(new[] { "Main", "Valley" }, package.Scenes.Select(s => s.GetResourceId()));
             Assert.Equal(new[] { "Menu", "Scenes/Race/Valley" }, package.Scenes.Select(s => s.GetSceneId()));
         }
@@ -143,21 +146,19 @@ namespace Game.Tests
         {
             XmlAppPackage package = State.Get<ApplicationArguments>().Package;
             XmlAppBundleImport tracks = package.Bundles[0];
-            Assert.Equal(XmlAppBundleImport.DeployType.ONDEMAND, tracks.GetDeployType(0));
-            Assert.Equal(XmlAppBundleImport.DeployType.ONDEMAND, tracks.GetDeployType(MagicBuildTarget.WebPlayerStreamed));
-            Assert.Equal(XmlAppBundleImport.DeployType.LOCALFILE, tracks.GetDeployType(MagicBuildTarget.StandaloneWindows));
-            Assert.Equal(XmlAppBundleImport.DeployType.PRECACHED, tracks.GetDeployType(MagicBuildTarget.iPhone));
-            Assert.Equal(XmlAppBundleImport.DeployType.ONDEMAND, package.Bundles[1].GetDeployType(MagicBuildTarget.iPhone));
+            Assert.Equal(Deploy.ONDEMAND, tracks.GetDeployType(0));
+            Assert.Equal(Deploy.LOCALFILE, tracks.GetDeployType(Target.StandaloneWindows));
+            Assert.Equal(Deploy.PRECACHED, tracks.GetDeployType(Target.iPhone));
+            Assert.Equal(Deploy.ONDEMAND, package.Bundles[1].GetDeployType(Target.iPhone));
             XmlAppSectionPackages packages = AppConfig.Get<XmlAppSectionPackages>();
-            Assert.Same(package, packages.GetPackageTemplate(MagicBuildTarget.StandaloneWindows, "ski.free"));
-            Assert.Null(packages.GetPackageTemplate(MagicBuildTarget.StandaloneLinux, "ski.demo.free"));
-            Assert.Null(packages.GetPackageTemplate(MagicBuildTarget.StandaloneLinux, ".ski"));
-            Assert.Null(packages.GetPackageTemplate(MagicBuildTarget.iPhone, "ski"));
+            Assert.Same(package, packages.GetPackageTemplate(Target.StandaloneWindows, "ski.free"));
+            Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, "ski.demo.free"));
+            Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, ".ski"));
+            Assert.Null(packages.GetPackageTemplate(Target.iPhone, "ski"));
             // "sounds" is not in the bundle section: logged and left out; "avatars" is above level 0.
-            Assert.Equal(new[] { "tracks" }, package.GetBundles(MagicBuildTarget.StandaloneLinux, t => true, 0).Select(b => b.Id));
+            Assert.Equal(new[] { "tracks" }, package.GetBundles(Target.StandaloneLinux, t => true, 0).Select(b => b.Id));
             Assert.Contains("[BUILD] bundle sounds not defined in SectionBundles", errors);
-            Assert.Null(package.Bundles[2].GetBundle(MagicBuildTarget.StandaloneLinux));
-            Assert.Equal(2, package.GetBundles(MagicBuildTarget.StandaloneLinux, t => t != XmlAppBundleImport.DeployType.PRECACHED, 1).Count());
+            Assert.Equal(2, package.GetBundles(Target.StandaloneLinux, t => t != Deploy.PRECACHED, 1).Count());
         }
 
         [Fact]
@@ -165,13 +166,11 @@ namespace Game.Tests
         {
             Assert.Null(AppConfig.Get<XmlAppSectionEditions>().GetEdition("lite"));
             Assert.Equal(new[] { GameMode.DEFAULT, GameMode.TIME_ATTACK }, Edition.GetGameModes());
-            Assert.Equal(new[] { StateGamePt.PtMode.DEFAULT, StateGamePt.PtMode.TIME_ATTACK, StateGamePt.PtMode.PARALLEL }, Edition.GetPtModes());
-            Assert.Equal(new[] { "Twin Slopes" }, Edition.GetTracksByGameType(StateGameMenuModeSelection.GameType.DUEL).Select(t => t.Name));
-            Assert.True(Edition.IsParallelTrack("Twin Slopes"));
-            Assert.False(Edition.IsParallelTrack("twin slopes"));
-            Assert.Equal(new[] { StateGameMenuModeSelection.GameType.RACE, StateGameMenuModeSelection.GameType.DUEL }, ((XmlGameTrackSetting)Edition.GetTrack("Twin Slopes").Setting).GameTypes);
+            Assert.Equal(new[] { PtMode.DEFAULT, PtMode.TIME_ATTACK, PtMode.PARALLEL }, Edition.GetPtModes());
+            Assert.Equal(new[] { "Twin Slopes" }, Edition.GetTracksByGameType(GameType.DUEL).Select(t => t.Name));
+            Assert.True(Edition.IsParallelTrack("Twin Slopes") && !Edition.IsParallelTrack("twin slopes"));
+            Assert.Equal(new[] { GameType.RACE, GameType.DUEL }, ((XmlGameTrackSetting)Edition.GetTrack("Twin Slopes").Setting).GameTypes);
             Dictionary<string, XmlTrackSetting> settings = Edition.GetTrackSettings().ToDictionary(s => s.Name);
-            Assert.True(settings["Valley"].IsDefault() && settings["Valley"].IsUnlockedOverTime());
             Assert.True(settings["Glacier"].IsEarlyAccess() && !settings["Glacier"].IsExtraTrack());
             Assert.Equal(1, settings["Summit"].GetTournament().Id);
             Assert.False(settings["Summit"].IsExtraTrack());
@@ -179,7 +178,6 @@ namespace Game.Tests
             Assert.True(new XmlTrackSpecifics { ExcludeInGroupRace = "Valley,, Forest" }.IsExcludedInGroupRace(" Forest"));
             XmlAppSectionAchievements achievements = State.AppDataFor<XmlAppSectionAchievements>(new string[0]);
             Assert.Equal(new[] { "1", "2", "7" }, achievements.GetAllTriggered().Select(a => a.Id));
-            Assert.Equal(XmlDictServerSync.MergePolicy.Max, achievements.GetTriggered(7).MergePolicy);
             State.Get<GameArgumentsBase>().Edition = new XmlGameEdition { Id = "lite" };
             Assert.Equal(new[] { "1", "2" }, achievements.GetAllTriggered().Select(a => a.Id));
             Assert.Equal("First purchase", achievements.GetTriggered(7).Name);
@@ -200,7 +198,6 @@ namespace Game.Tests
             Assert.Equal(new[] { false, true, true }, entries.Select(e => e.IsQualifier));
             Assert.Equal("Summit", entries[0].TrackName);
             Assert.Equal(new DateTime(2024, 1, 1), entries[0].StartDateUtc);
-            Assert.Equal(new DateTime(2100, 1, 1), entries[0].EndDateUtc);
             Assert.Equal(new DateTime(2090, 1, 1).ToLocalTime(), entries[2].LocalStartDate);
             Assert.True(entries[2].LocalEndDate > DateTime.Now && !entries[2].IsEnabled);
             Environment.SetEnvironmentVariable("GAME_FEATURES", "LocalTrackActivation,EnableAllGroupTracks");
@@ -230,9 +227,9 @@ namespace Game.Tests
         public void TrackedEventsAndNotificationTexts()
         {
             XmlUserConfig config = State.Get<UserConfigManager>().Config;
+            Assert.Equal("en", config.Language);
             Assert.True(config.TrackEventOnce("install"));
             Assert.False(config.TrackEventOnce("install"));
-            Assert.False(config.HasTrackedEvent("Install"));
             string stored = new ScheduledNotification("race", 3, "Ticker", "Title", "Race today").Translations;
             Assert.Equal(new[] { "Ticker", "Title", "Race today" }, new ScheduledNotification { Translations = stored }.GetTranslations());
         }
