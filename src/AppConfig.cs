@@ -24,7 +24,7 @@ public class XmlAppAssetBundleDirectory {
 }
 
 /// <summary>
-/// Must stay distinct from the 1000 used by XmlAppAssetBundle.
+/// Its ProtoInclude number on XmlAppBundle (1001) must stay distinct from XmlAppAssetBundle's 1000.
 /// </summary>
 [ProtoContract]
 [XmlTypeAttribute("DlcBundle")]
