@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using C;
 using G;
@@ -113,6 +114,79 @@ namespace Game.Tests
             joint.a(false);
             Assert.True(pad.pB);
             Assert.False(joint.pB);
+        }
+
+        /// <summary>Time attack on the shipped bonus times (Valley: 5 s to start, 3.5 s for its one checkpoint, 0.25 off per lap).</summary>
+        private static Cx TimeAttack(string track, double ticks, double speed, params double[] checkpoints)
+        {
+            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
+            Cx mode = new Cx(track) { nI = new c.cJ(ticks, speed) };
+            mode.Ns.AddRange(checkpoints);
+            return mode;
+        }
+
+        [Fact]
+        public void TimeAttackCountsDownAndAddsTheCheckpointBonus()
+        {
+            Cx mode = TimeAttack("vALLEY", 8, 16, 77);
+            mode.nh.Lp.Add(new g.gT.gt { arm = { arw = 3000 } });
+            mode.nh.Lp.Add(new g.gT.gt { arm = { arw = 9000 } });
+            Steps(mode, 39);
+            Assert.Equal(new[] { 4812 }, mode.nI.qV.a().LL);
+            Co bonus = Assert.IsType<Co>(Assert.Single(mode.Nt));
+            Assert.True(bonus.my);
+            Assert.Equal(3.5 * 235.0625 / 240, bonus.mY, 5);
+            Assert.Equal(10, mode.nI.k());
+
+            Steps(mode, 2);
+            CT.Cu saved = mode.A();
+            saved.a(mode);
+            mode.Step();
+            double left = mode.Nz;
+            Steps(mode, 2);
+            saved.A(mode);
+            mode.Step();
+            Assert.Equal(left, mode.Nz);
+
+            Steps(mode, 40);
+            Assert.True(mode.IsOver && mode.IsFinished);
+            Assert.Equal(new[] { 8427, 0 }, new[] { mode.nI.qV.a().Lm, mode.Nu });
+            Assert.IsType<Cm>(mode.Nt.Last());
+        }
+
+        [Fact]
+        public void WithoutMatchingBonusTimesThereIsNoBonus()
+        {
+            Cx none = TimeAttack("Forest", 8, 8, 12.5);
+            none.Step();
+            Assert.True(none.IsOver);
+            Assert.IsType<Cm>(Assert.Single(none.Nt));
+
+            Cx mismatch = TimeAttack("Valley", 8, 8, 12.5, 15.5);
+            Steps(mismatch, 16);
+            Assert.Equal(new[] { 1562, 1937 }, mismatch.nI.qV.a().LL);
+            Assert.Empty(mismatch.Nt);
+            Assert.Equal(3.0, mismatch.Nz);
+        }
+
+        [Fact]
+        public void EachLapCutsTheBonusByThePenaltyFactor()
+        {
+            Cx mode = TimeAttack("Valley", 8, 8, 12.5);
+            Steps(mode, 19);
+            double[] expected = { 3.5 * 238.3125 / 240, 3.5 * 0.75 * 239.5625 / 240, 3.5 * 0.5 * 239.5625 / 240 };
+            Assert.Equal(expected, mode.Nt.Cast<Co>().Select(b => (double)b.mY), (a, b) => Math.Abs(a - b) < 1e-5);
+        }
+
+        [Theory]
+        [InlineData(8, 0, 40)]
+        [InlineData(4.0 / 3, 5000, 7)]
+        public void TheCountdownOvershootIsTakenOffTheFinalTime(double ticks, int best, int steps)
+        {
+            Cx mode = TimeAttack("Valley", ticks, 1);
+            mode.nh.Lp.Add(new g.gT.gt { arm = { arw = best } });
+            Steps(mode, 50);
+            Assert.Equal(new[] { steps, 5000, 1 }, new[] { mode.nI.F(), mode.nI.qV.a().Lm, mode.Nu });
         }
     }
 }
