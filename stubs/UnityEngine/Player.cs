@@ -207,6 +207,7 @@ namespace UnityEngine
     {
         English,
         German,
+        Dutch,
     }
 
     public enum LogType

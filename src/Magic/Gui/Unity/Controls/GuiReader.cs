@@ -11,8 +11,9 @@ namespace Magic.Gui.Unity.Controls
 {
     /// <summary>
     /// Reads a layout, Resources/Gui/&lt;name&gt;.xml: each element is a control type with an Id,
-    /// an Area "x,y,width,height", an optional Text, and (in a Canvas) child controls. The owner's
-    /// public fields of control types are bound to the controls of the same Id.
+    /// an Area "x,y,width,height", an optional Text (a key of the string table, or the text itself),
+    /// and (in a Canvas) child controls. The owner's public fields of control types are bound to the
+    /// controls of the same Id.
     /// </summary>
     public static class GuiReader
     {
@@ -52,7 +53,8 @@ namespace Magic.Gui.Unity.Controls
             }
             Control control = (Control)Activator.CreateInstance(type);
             control.Id = (string)element.Attribute("Id");
-            control.Text = (string)element.Attribute("Text");
+            string text = (string)element.Attribute("Text");
+            control.Text = text == null ? null : InternationalManager.GetString(text);
             float[] area = ((string)element.Attribute("Area") ?? "0,0,0,0").Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
             control.area = control.initialArea = new Rect(area[0], area[1], area[2], area[3]);
             foreach (XElement child in element.Elements())
