@@ -57,6 +57,15 @@ public abstract class GameConfigManager<T> : ControlNode where T : XmlSection, n
         }
         Broadcast(new Event(), true);
     }
+
+    // What changed since the last save is kept when the application quits.
+    private void OnApplicationQuit()
+    {
+        if (config != null)
+        {
+            SaveConfig();
+        }
+    }
 }
 
 /// <summary>The player's settings and small records of this device.</summary>

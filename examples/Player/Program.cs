@@ -64,6 +64,7 @@ public static class Program
                 break;
             }
         }
+        Player.Stop();
         return 0;
     }
 

@@ -43,6 +43,15 @@ namespace UnityEngine
             GUI.Reset();
         }
 
+        /// <summary>Ends the run, as the player does on quitting: every behaviour hears OnApplicationQuit.</summary>
+        public static void Stop()
+        {
+            foreach (MonoBehaviour behaviour in gameObjects.ToArray().SelectMany(g => g.components.ToArray()).OfType<MonoBehaviour>())
+            {
+                Invoke(behaviour, "OnApplicationQuit");
+            }
+        }
+
         /// <summary>Presses the button drawn with this text (or, with no text, this id) in the next frame.</summary>
         public static void Click(string textOrId)
         {

@@ -75,6 +75,11 @@ namespace Game.Tests
             Player.Frame(1f);
             Assert.NotEqual(BonusHint, Player.Lines.Last());
             Assert.NotEqual("StateLoading.DEFAULT.0.Bonus", Config.LastLoadingHint);
+            string lastHint = Config.LastLoadingHint;
+            Player.Stop();
+            Player.Reset(DataPath);
+            Assert.Equal(lastHint, Config.LastLoadingHint);
+            Assert.Contains("StateLoading.DEFAULT.0.Bonus", Config.SeenLoadingHints);
         }
 
         [Theory]
