@@ -57,6 +57,16 @@ public abstract class GameConfigManager<T> : ControlNode where T : XmlSection, n
         }
         Broadcast(new Event(), true);
     }
+
+    public void SaveLocal()
+    {
+        SaveConfig();
+    }
+
+    public void SaveOfflineProfilesToXml()
+    {
+        SaveConfig();
+    }
 }
 
 /// <summary>The player's settings and small records of this device.</summary>
