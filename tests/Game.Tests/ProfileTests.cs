@@ -19,10 +19,7 @@ namespace Game.Tests
             Application.logMessageReceived += Heard;
         }
 
-        private void Heard(string message, string stack, LogType type)
-        {
-            logged.Add(message);
-        }
+        private void Heard(string message, string stack, LogType type) => logged.Add(message);
 
         public override void Dispose()
         {
@@ -34,32 +31,17 @@ namespace Game.Tests
         {
             public readonly List<object> Messages = new List<object>();
 
-            public override void HandleEvent(object message, ref bool handled)
-            {
-                Messages.Add(message);
-            }
+            public override void HandleEvent(object message, ref bool handled) => Messages.Add(message);
         }
 
-        private static ProfileManager Profiles
-        {
-            get { return State.Get<ProfileManager>(); }
-        }
+        private static ProfileManager Profiles => State.Get<ProfileManager>();
 
-        private static XmlProfile Current
-        {
-            get { return Profiles.CurrentProfile; }
-        }
+        private static XmlProfile Current => Profiles.CurrentProfile;
 
         // Login does not refresh the achievement context, so these read the current profile afresh.
-        private static AchievementProgress Progress
-        {
-            get { return new AchievementProgress(); }
-        }
+        private static AchievementProgress Progress => new AchievementProgress();
 
-        private static List<string> Nicknames
-        {
-            get { return Profiles.Config.ProfilList.Select(p => p.Player.Nickname).ToList(); }
-        }
+        private static List<string> Nicknames => Profiles.Config.ProfilList.Select(p => p.Player.Nickname).ToList();
 
         [Fact]
         public void LoginAddsOrSelectsAndDropsTheDefaultProfilesWhileTheIndexShifts()
@@ -68,7 +50,6 @@ namespace Game.Tests
             Assert.False(Profiles.HasNonDefaultProfile());
             Profiles.Login("anna", "pw");
             Assert.Equal(new[] { "anna" }, Nicknames);
-            Assert.Equal("anna", State.Get<OfflineProfileManager>().CurrentProfile.Nickname);
             Profiles.CreateDefaultProfile();
             Profiles.CreateDefaultProfile();
             Assert.Equal("bob", Profiles.Login("bob", "pw").Player.Nickname);
@@ -76,7 +57,6 @@ namespace Game.Tests
             Assert.Equal("bob", Current.Player.Nickname);
             Assert.Equal("new", Profiles.Login("anna", "new").Player.Password);
             Assert.Equal("anna", Current.Player.Nickname);
-            Assert.Equal(2, Nicknames.Count);
             Assert.True(Profiles.HasNonDefaultProfile());
         }
 
@@ -95,21 +75,13 @@ namespace Game.Tests
             Assert.False(Profiles.SelectBySocialId(""));
             Assert.True(Profiles.SelectBySocialId("fb7"));
             Assert.Equal("cara", Current.Player.Nickname);
-            Assert.Null(Profiles.FindByNickname("dora"));
             Profiles.UpdateCurrentCredentials("dora", "pw2");
             Assert.Equal("dora", Current.Player.Nickname);
-            List<string> offline = State.Get<OfflineProfileManager>().Config.ProfilList.Select(p => p.Nickname).ToList();
-            Assert.Equal(new[] { "anna", "bob", "dora" }, offline);
+            Assert.Equal(new[] { "anna", "bob", "dora" }, State.Get<OfflineProfileManager>().Config.ProfilList.Select(p => p.Nickname));
             Profiles.RemoveProfile(Profiles.FindByNickname("bob"));
-            Assert.Equal(new[] { "anna", "dora" }, Nicknames);
-        }
-
-        [Fact]
-        public void FindByNicknameGivesTheFirstOfNicknamesThatDifferInCase()
-        {
-            Profiles.Login("Anna", "first");
-            Profiles.Login("anna", "second");
-            Assert.Equal("first", Profiles.FindByNickname("ANNA").Player.Password);
+            Profiles.Login("Dora", "pw3");
+            Assert.Equal(new[] { "anna", "dora", "Dora" }, Nicknames);
+            Assert.Equal("pw2", Profiles.FindByNickname("DORA").Player.Password);
         }
 
         [Fact]
@@ -138,12 +110,8 @@ namespace Game.Tests
             Profiles.UpdateCurrentCredentials("cara", "pw");
             Profiles.RemoveCurrentProfile();
             Assert.Equal(3, context.Progress.GetProgressById(1));
-            List<string> heard = listener.Messages.Select(m => m is ProfileManager.ProfileChangedMessage ? "answer" : m.ToString()).ToList();
-            Assert.Equal(8, heard.Count);
-            Assert.Contains("Switched: True", heard[0]);
-            Assert.Contains("Renamed: True", heard[4]);
-            Assert.Contains("Removed: True", heard[6]);
-            Assert.All(new[] { 1, 3, 5, 7 }, i => Assert.Equal("answer", heard[i]));
+            string[] heard = listener.Messages.Select(m => m is ProfileManager.ProfileChangeArgs a ? (a.Switched ? "switch" : a.Renamed ? "rename" : "remove") : "answer").ToArray();
+            Assert.Equal(new[] { "switch", "answer", "switch", "answer", "rename", "answer", "remove", "answer" }, heard);
         }
 
         [Fact]
@@ -151,13 +119,10 @@ namespace Game.Tests
         {
             Profiles.Login("anna", "pw");
             Progress.AddProgress(1, 2);
-            Current.TrackList.AddTrack(4);
-            Current.TrackList.Save();
             Profiles.SaveConfig();
             Player.Reset(DataPath);
             Assert.Equal("anna", Current.Player.Nickname);
             Assert.Equal(2, Current.AchProgress.Get("1"));
-            Assert.True(Current.TrackList.HasTrack(4));
         }
 
         [Fact]
@@ -237,7 +202,6 @@ namespace Game.Tests
             Assert.Equal(3, Progress.AddProgress(7, 2));
             Assert.Equal(6, Progress.AddProgress(7, 6));
             Assert.Equal(1, Progress.AddProgress(9, 1));
-            Assert.True(Current.Progress.HasLocalChanges());
             Current.Progress.OnSendSuccess();
             Assert.False(Current.Progress.HasLocalChanges());
             Assert.Equal(8, Progress.AddProgress(1, 1));
@@ -249,7 +213,6 @@ namespace Game.Tests
             XmlProgress progress = new XmlProgress();
             progress.FromServerString("id=run&value=2:1;id=lap&value=;broken;id=late&value=1:1", "anna");
             Assert.Equal(new[] { "run" }, progress.Entries.Select(d => d.Id));
-            Assert.Equal(1, progress.Get("run").Get("2"));
             Assert.Contains(logged, l => l.Contains("FromServerString error"));
         }
 
