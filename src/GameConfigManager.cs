@@ -66,6 +66,16 @@ public abstract class GameConfigManager<T> : ControlNode where T : XmlSection, n
             SaveConfig();
         }
     }
+
+    public void SaveLocal()
+    {
+        SaveConfig();
+    }
+
+    public void SaveOfflineProfilesToXml()
+    {
+        SaveConfig();
+    }
 }
 
 /// <summary>The player's settings and small records of this device.</summary>
