@@ -6,10 +6,16 @@ using System.Linq;
 /// </summary>
 public class RootNode : ControlNode
 {
-    private static readonly string[] StartSequence = { "StateInitApplication", "StateGameMenuInit" };
+    private static readonly string[] StartSequence = { "StateInitApplication", "StateCheckCountry", "StateGameMenuInit" };
 
     /// <summary>The state shown first. Later states of the start follow it.</summary>
     public string FirstState = StartSequence[0];
+
+    /// <summary>The screen width in the GUI's units (the GUI is not scaled here).</summary>
+    public static float ScreenWidthScaled
+    {
+        get { return UnityEngine.Screen.width; }
+    }
 
     public override void Awake()
     {

@@ -82,8 +82,14 @@ public partial class State : ControlNode
         return child;
     }
 
+    /// <summary>Shows T as a modal child; a state that pushes its own type is shown again from the start.</summary>
     public void Push<T>() where T : State
     {
+        if (GetNode<T>() == this)
+        {
+            a(this);
+            return;
+        }
         ShowChildState<T>();
     }
 

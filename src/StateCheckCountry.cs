@@ -1,5 +1,4 @@
 using System;
-using Magic_Application;
 using UnityEngine;
 
 public class StateCheckCountry : State

@@ -1,0 +1,7 @@
+public static partial class Magic_Application
+{
+    public static DlcManager DlcManager
+    {
+        get { return State.AppManager<DlcManager>(); }
+    }
+}
