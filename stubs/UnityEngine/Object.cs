@@ -59,9 +59,13 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>As in Unity, the array's element type is the type asked for (so "as Renderer[]" works).</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Player.gameObjects.SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
+            Object[] found = Player.gameObjects.SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
 
         public override string ToString()

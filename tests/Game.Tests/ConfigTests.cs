@@ -50,22 +50,13 @@ namespace Game.Tests
         private int UpdateServerAt(int port, bool running, string folder = null)
         {
             Environment.SetEnvironmentVariable("GAME_UPDATE_URL", "http://127.0.0.1:" + port + "/update");
+            new XmlPrefs().Put("c", "AT"); // the country check after the start passes on the cached country
             if (running)
             {
                 server = new GameServer(port, folder ?? ResourceTextFile.Folder);
                 server.Start();
             }
             return port;
-        }
-
-        private void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Frames();
-                System.Threading.Thread.Sleep(10);
-            }
-            Assert.True(done());
         }
 
         private static XmlGameEdition Edition

@@ -45,6 +45,7 @@ namespace Game.Tests
         [Fact]
         public void StartShowsAppInitThenMenuInitWhichHandsOverToTheMainMenu()
         {
+            new XmlPrefs().Put("c", "AT"); // the country check passes on the cached country
             RootNode root = new GameObject("Root").AddComponent<RootNode>();
             Frames();
             Assert.Same(root, ControlNode.aFD);
