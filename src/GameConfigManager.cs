@@ -15,6 +15,18 @@ public abstract class GameConfigManager<T> : ControlNode where T : XmlSection, n
 {
     private T config;
 
+    // A subclass of the config that its XML names by xsi:type is saved as a protobuf sub-type of it.
+    static GameConfigManager()
+    {
+        foreach (System.Type type in XmlTools.DynamicTypes)
+        {
+            if (type.BaseType == typeof(T))
+            {
+                RuntimeTypeModel.Default[typeof(T)].AddSubType(100, type);
+            }
+        }
+    }
+
     /// <summary>The message broadcast after the config was saved.</summary>
     public class Event
     {

@@ -59,7 +59,7 @@ public static class XmlTools
         }
     }
 
-    private static Type[] DynamicTypes
+    internal static Type[] DynamicTypes
     {
         get { return dynamicTypes ?? (dynamicTypes = typeof(XmlTools).Assembly.GetTypes().Where(t => t.IsDefined(typeof(XmlDynamicTypeAttribute), false)).ToArray()); }
     }

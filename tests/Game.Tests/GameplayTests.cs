@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using C;
 using G;
+using Magic.Game.Common.User;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -187,6 +191,80 @@ namespace Game.Tests
             mode.nh.Lp.Add(new g.gT.gt { arm = { arw = best } });
             Steps(mode, 50);
             Assert.Equal(new[] { steps, 5000, 1 }, new[] { mode.nI.F(), mode.nI.qV.a().Lm, mode.Nu });
+        }
+    }
+
+    /// <summary>Duels waiting in the offline profiles, and who won a duel.</summary>
+    public class DuelTests : World
+    {
+        private readonly List<string> logged = new List<string>();
+
+        public DuelTests()
+        {
+            Application.logMessageReceived += Heard;
+        }
+
+        private void Heard(string message, string stack, LogType type) => logged.Add(message);
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= Heard;
+            base.Dispose();
+        }
+
+        private static PendingDuels Pending
+        {
+            get { return ((XmlGameOfflineProfiles)State.Get<OfflineProfileManager>().Config).PendingDuels; }
+        }
+
+        private static string Encoded(string info) => Convert.ToBase64String(Encoding.UTF8.GetBytes(info));
+
+        private static string Described(Dictionary<string, List<Duel>> duels)
+        {
+            return string.Join(" ", duels.Select(d => d.Key + ":" + string.Join(",", d.Value.Select(duel => duel.Id + duel.Track))));
+        }
+
+        [Fact]
+        public void PendingDuelsAreSavedWithEachChangeAndReadBackAfterAReload()
+        {
+            Assert.Empty(Pending.GetPendingDuels());
+            Pending.AddDuel("anna", new List<Duel> { new Duel { Id = 1, Track = "Valley&;" }, new Duel { Id = 2 } });
+            Pending.AddDuel("bob", new List<Duel> { new Duel { Id = 3, Track = "Peak" } });
+            Player.Reset(DataPath);
+            Assert.Equal("anna:1Valley&;,2 bob:3Peak", Described(Pending.GetPendingDuels()));
+            Pending.RemoveDuel("anna");
+            Player.Reset(DataPath);
+            Assert.Equal("bob:3Peak", Described(Pending.GetPendingDuels()));
+        }
+
+        [Fact]
+        public void ACorruptEntryIsDroppedAndABadDuelLeftOutOfItsNickname()
+        {
+            string good = new Duel { Id = 7 }.Serialize();
+            PendingDuels pending = new PendingDuels { DuelSelection = { Encoded("carl"), Encoded("anna&" + good + ";no duel!") } };
+            Assert.Equal("anna:7", Described(pending.GetPendingDuels()));
+            Assert.Equal(new[] { Encoded("anna&" + good + ";no duel!") }, pending.DuelSelection);
+            Assert.Contains(logged, l => l.Contains("duel string is corrupt"));
+        }
+
+        [Theory]
+        [InlineData(GameMode.DEFAULT, 5, 3, true)]
+        [InlineData(GameMode.TIME_ATTACK, 5, 3, false)]
+        [InlineData(GameMode.TIME_ATTACK, 5, 0, true)]
+        [InlineData(GameMode.DEFAULT, 0, 5, false)]
+        public void Player1WinsByDistanceAndLowerWinsInTimeAttack(GameMode mode, int distance1, int distance2, bool won)
+        {
+            DuelReplay replay = new DuelReplay { Player1 = new DuelReplay.Racer(), Player2 = new DuelReplay.Racer() };
+            replay.Player1.Distance.Value = distance1;
+            replay.Player2.Distance.Value = distance2;
+            Assert.Equal(won, new XmlGameOfflineProfile { GameMode = (int)mode, Replay = replay }.Player1Won());
+        }
+
+        [Fact]
+        public void WithoutAReplayNobodyWinsAndItIsLogged()
+        {
+            Assert.False(new XmlGameOfflineProfile { Replay = new DuelReplay { Player1 = new DuelReplay.Racer() } }.Player1Won());
+            Assert.Contains(logged, l => l.Contains("DuelReplay.HasPlayer1Won data is null"));
         }
     }
 }
