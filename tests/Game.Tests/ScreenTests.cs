@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Magic.Game.Common.Profile;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,17 @@ namespace Game.Tests
         private static XmlGameUserConfig Config
         {
             get { return (XmlGameUserConfig)State.Get<UserConfigManager>().Config; }
+        }
+
+        // Tests elsewhere change the shipped edition's locations, so each test starts from the shipped config.
+        public ScreenTests()
+        {
+            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
+        }
+
+        private static XmlPlayer Profile
+        {
+            get { return State.Get<ProfileManager>().CurrentProfile.Player; }
         }
 
         public override void Dispose()
@@ -117,6 +129,59 @@ namespace Game.Tests
             StartRoot("StateGameMenuLoading");
             Frames();
             Assert.Contains(description, Player.Lines);
+        }
+
+        [Fact]
+        public void LocationShowsPagesOfFlagsWithTheCurrentOneCheckedAndOkSavesTheFlagPressed()
+        {
+            Profile.RawLocation = 3;
+            StartRoot("StateGameMenuLocation");
+            Frames(2);
+            Assert.True(Config.LocationChosen);
+            Assert.Equal(new[] { "<DE.png>", "[x] RadioButtonFlag0", "[ ] RadioButtonFlag1", "[<]", "[ButtonOk]", "[ButtonMenuCancel]" }, Player.Lines);
+            Click("<");
+            Frames();
+            Assert.Equal(new[] { "<AT.png>", "[ ] RadioButtonFlag0", "<CH.png>", "[ ] RadioButtonFlag1", "[>]" }, Player.Lines.Take(5));
+            Click("RadioButtonFlag1");
+            Click("ButtonOk");
+            Frames();
+            Assert.Empty(Player.Lines);
+            Player.Reset(DataPath);
+            Assert.Equal(2, Profile.Location);
+            Assert.True(Config.LocationChosen);
+        }
+
+        [Fact]
+        public void LocationCancelKeepsTheLocationYetTheChoiceCountsAsMade()
+        {
+            Profile.RawLocation = 3;
+            StartRoot("StateGameMenuLocation");
+            Frames(2);
+            Click("<");
+            Click("RadioButtonFlag1");
+            Click("ButtonMenuCancel");
+            Frames();
+            Assert.Empty(Player.Lines);
+            Assert.Equal(3, Profile.Location);
+            Player.Reset(DataPath);
+            Assert.True(Config.LocationChosen);
+        }
+
+        [Theory]
+        [InlineData(0, 0)]
+        [InlineData(2, 1)]
+        [InlineData(3, 2)]
+        [InlineData(5, 3)]
+        public void LocationPagesHoldTheTemplatesTwoFlagsAndNoLocationsCloseAtOnce(int locations, int pages)
+        {
+            XmlAppLocation[] editionLocations = Enumerable.Range(1, locations).Select(id => new XmlAppLocation { Id = id, Flag = "F" + id }).ToArray();
+            State.Get<GameArgumentsBase>().Edition = new XmlGameEdition { Locations = editionLocations };
+            StartRoot("StateGameMenuLocation");
+            Frames(2);
+            StateGameMenuLocation screen = State.Get<StateGameMenuLocation>();
+            Assert.Equal(locations > 0, screen.enabled);
+            Assert.Equal(pages, screen.CanvasSwipeContent?.Children.Count ?? 0);
+            Assert.True(Config.LocationChosen);
         }
     }
 }
