@@ -6,7 +6,7 @@ using System.Linq;
 /// </summary>
 public class RootNode : ControlNode
 {
-    private static readonly string[] StartSequence = { "StateInitApplication", "StateGameMenuInit" };
+    private static readonly string[] StartSequence = { "StatePreInitCopyProtection", "StateInitApplication", "StateGameMenuInit" };
 
     /// <summary>The state shown first. Later states of the start follow it.</summary>
     public string FirstState = StartSequence[0];

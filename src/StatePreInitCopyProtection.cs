@@ -10,7 +10,7 @@ using UnityEngine;
 
 public class StatePreInitCopyProtection : State
 {
-    public static eC PublicKey;
+    public static RsaCipher PublicKey;
 
     private List<WWW> downloads;
 
@@ -25,8 +25,8 @@ public class StatePreInitCopyProtection : State
     /// </summary>
     static StatePreInitCopyProtection()
     {
-        Ey modulus = new Ey("6A9AEF0A37194DC92E3158279721C85D79EEC2A40378818D507C4A73E13AE98E98DA5278ACA2B699087C30F6E94481647FBB235D1068CABEC94CDD6C9AE87A5D62AEB4440EE8F805E098212E6A57623D2BC602E29A9460FD53B754C772BA3EACFA00C43CA11040FCE5FC302160FDED1C76FF02D4910CB2FF0493EE4D45CEF601", 16);
-        PublicKey = new eC(new Ey("25", 16), modulus, false);
+        LargeNumber modulus = new LargeNumber("6A9AEF0A37194DC92E3158279721C85D79EEC2A40378818D507C4A73E13AE98E98DA5278ACA2B699087C30F6E94481647FBB235D1068CABEC94CDD6C9AE87A5D62AEB4440EE8F805E098212E6A57623D2BC602E29A9460FD53B754C772BA3EACFA00C43CA11040FCE5FC302160FDED1C76FF02D4910CB2FF0493EE4D45CEF601", 16);
+        PublicKey = new RsaCipher(new LargeNumber("25", 16), modulus, false);
     }
 
     public override void a()
@@ -132,10 +132,10 @@ public class StatePreInitCopyProtection : State
     /// </summary>
     private bool VerifySignature(byte[] data, byte[] signature)
     {
-        ec hashAlgorithm = new ec();
+        System.Security.Cryptography.SHA1 hashAlgorithm = System.Security.Cryptography.SHA1.Create();
         byte[] rsa = hashAlgorithm.ComputeHash(data);
-        byte[] pubKey = new byte[PublicKey.A()];
-        PublicKey.a(signature, 0, pubKey, 0);
+        byte[] pubKey = new byte[PublicKey.MaxDataLength()];
+        PublicKey.Dump(signature, 0, pubKey, 0);
         return !rsa.Where((byte value, int i) => value != pubKey[i]).Any();
     }
 

@@ -22,6 +22,12 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit().</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>
+        /// Stands for the network's name resolution: gives the URL that a WWW fetches for the URL it
+        /// was made with (its url property keeps the given one). Unchanged unless the game sets it.
+        /// </summary>
+        public static Func<string, string> ResolveUrl = url => url;
+
         /// <summary>The text lines that the last frame's OnGUI drew.</summary>
         public static IReadOnlyList<string> Lines { get { return GUI.lines; } }
 

@@ -24,7 +24,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData)
         {
             this.url = url;
-            download = Fetch(url, postData);
+            download = Fetch(Player.ResolveUrl(url), postData);
         }
 
         public string url { get; }

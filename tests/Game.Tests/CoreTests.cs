@@ -43,11 +43,15 @@ namespace Game.Tests
     public class MenuTests : World
     {
         [Fact]
-        public void StartShowsAppInitThenMenuInitWhichHandsOverToTheMainMenu()
+        public void StartShowsTheCopyCheckAndAfterAppInitMenuInitWhichHandsOverToTheMainMenu()
         {
             RootNode root = new GameObject("Root").AddComponent<RootNode>();
             Frames();
             Assert.Same(root, ControlNode.aFD);
+            Assert.Same(root, State.Get<StatePreInitCopyProtection>().Parent);
+            Player.Reset(DataPath);
+            root = StartRoot("StateInitApplication");
+            Frames();
             Assert.Same(root, State.Get<StateInitApplication>().Parent);
             State.Get<StateInitApplication>().Finish();
             Frames();
