@@ -58,16 +58,6 @@ namespace Game.Tests
             return port;
         }
 
-        private void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Frames();
-                System.Threading.Thread.Sleep(10);
-            }
-            Assert.True(done());
-        }
-
         private static XmlGameEdition Edition
         {
             get { return (XmlGameEdition)State.Get<GameArgumentsBase>().Edition; }
@@ -154,7 +144,7 @@ namespace Game.Tests
             Assert.Same(package, packages.GetPackageTemplate(Target.StandaloneWindows, "ski.free"));
             Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, "ski.demo.free"));
             Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, ".ski"));
-            Assert.Null(packages.GetPackageTemplate(Target.iPhone, "ski"));
+            Assert.Null(packages.GetPackageTemplate(Target.WebPlayerStreamed, "ski"));
             // "sounds" is not in the bundle section: logged and left out; "avatars" is above level 0.
             Assert.Equal(new[] { "tracks" }, package.GetBundles(Target.StandaloneLinux, t => true, 0).Select(b => b.Id));
             Assert.Contains("[BUILD] bundle sounds not defined in SectionBundles", errors);

@@ -35,6 +35,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Runs frames (a little apart, for downloads) until done holds, for about five seconds.</summary>
+        protected void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Frames();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
         protected void Click(string button)
         {
             Player.Click(button);
