@@ -43,12 +43,16 @@ namespace Game.Tests
     public class MenuTests : World
     {
         [Fact]
-        public void StartShowsAppInitThenMenuInitWhichHandsOverToTheMainMenu()
+        public void StartShowsTheCopyCheckAndAfterAppInitMenuInitWhichHandsOverToTheMainMenu()
         {
             new XmlPrefs().Put("c", "AT"); // the country check passes on the cached country
             RootNode root = new GameObject("Root").AddComponent<RootNode>();
             Frames();
             Assert.Same(root, ControlNode.aFD);
+            Assert.Same(root, State.Get<StatePreInitCopyProtection>().Parent);
+            Player.Reset(DataPath);
+            root = StartRoot("StateInitApplication");
+            Frames();
             Assert.Same(root, State.Get<StateInitApplication>().Parent);
             State.Get<StateInitApplication>().Finish();
             Frames();
