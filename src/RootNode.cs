@@ -6,7 +6,13 @@ using System.Linq;
 /// </summary>
 public class RootNode : ControlNode
 {
-    private static readonly string[] StartSequence = { "StateInitApplication", "StateCheckCountry", "StateGameMenuInit" };
+    private static readonly string[] StartSequence = { "StateInitApplication", "StateCheckCountry", "StateCheckAdOverride", "StateGameMenuInit" };
+
+    /// <summary>
+    /// States of the start that stay open to keep watching (the ad override checks again when the
+    /// profile changes): the next state is shown beside them.
+    /// </summary>
+    private static readonly string[] Background = { "StateCheckAdOverride" };
 
     /// <summary>The state shown first. Later states of the start follow it.</summary>
     public string FirstState = StartSequence[0];
@@ -36,12 +42,23 @@ public class RootNode : ControlNode
             Log.Error(LogCat.STATE, "No state named " + stateName);
             return;
         }
-        AddChild(GetNode(type));
+        ControlNode node = GetNode(type);
+        bool background = Background.Contains(stateName);
+        AddChild(node, !background);
+        if (background && node.enabled)
+        {
+            ShowAfter(stateName);
+        }
     }
 
     public override void ChildClosed(ControlNode child)
     {
-        int index = System.Array.IndexOf(StartSequence, child.GetType().Name);
+        ShowAfter(child.GetType().Name);
+    }
+
+    private void ShowAfter(string stateName)
+    {
+        int index = System.Array.IndexOf(StartSequence, stateName);
         if (index >= 0 && index + 1 < StartSequence.Length)
         {
             Show(StartSequence[index + 1]);

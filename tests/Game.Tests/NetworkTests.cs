@@ -23,6 +23,8 @@ namespace Game.Tests
         {
             server?.Dispose();
             Environment.SetEnvironmentVariable("GAME_SKIP_BUTTON", null);
+            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", null);
+            AdManager.SetupOverrides(null, null);
             AppConfig.Load(Shipped);
             base.Dispose();
         }
@@ -44,6 +46,11 @@ namespace Game.Tests
         private static StateCheckCountry Check
         {
             get { return State.Get<StateCheckCountry>(); }
+        }
+
+        private static StateGameMenuActivateTracks Tracks
+        {
+            get { return State.Get<StateGameMenuActivateTracks>(); }
         }
 
         private static string Cached
@@ -137,24 +144,20 @@ namespace Game.Tests
             }
         }
 
-        // As track activation does: the calendar reply's server time goes to the time manager.
+        // The calendar is stored as the server sent it; the local calendar gives its tracks.
         [Fact]
         public void CalendarReplyGivesTheServerTime()
         {
             ServerUp("AT");
             server.Data["clock"] = "-2";
             Ear ear = new GameObject("Ear").AddComponent<Ear>();
-            StateNetworkTransfer transfer = State.Get<StateNetworkTransfer>();
-            transfer.SetRequest(new NetworkCalendar(null, "standard"));
-            StartRoot("StateNetworkTransfer");
+            Tracks.TracksToTest = new List<string> { "Summit" };
+            StartRoot("StateGameMenuActivateTracks");
             Frames();
-            Until(() => !transfer.IsActive);
-            NetworkCalendar calendar = transfer.GetRequest<NetworkCalendar>();
-            Assert.False(transfer.HadError);
-            Assert.Equal("local-calendar-1", calendar.Calendar);
+            Until(() => !Tracks.IsActive);
+            Assert.Equal("local-calendar-1", State.Get<UserConfigManager>().Config.TrackActivation.Encoded);
 
             StateServerTimeManager time = State.Get<StateServerTimeManager>();
-            time.SetResult(calendar);
             Assert.True(time.Received);
             Assert.InRange(time.ServerTimeDiffMs, 1500, 2500);
             Assert.Contains(ear.Heard, message => message is StateServerTimeManager.Command);
@@ -187,6 +190,129 @@ namespace Game.Tests
             Assert.Same(AssetBundleManager.GetDLCAsset(source, "DLC/Valley/Banner.png", false), left.sharedMaterial.mainTexture);
             Assert.Same(AssetBundleManager.GetDLCAsset(source, "DLC/Ads/Poster.png", false), wall.sharedMaterial.mainTexture);
             Assert.Same(snow, ground.sharedMaterial);
+        }
+
+        [Fact]
+        public void CheckedCountrySetsUpItsAdOverrideAndTheStartGoesOn()
+        {
+            ServerUp("ch");
+            StartRoot("StateCheckCountry");
+            Until(() => State.Get<StateGameMenuInit>().IsActive);
+            Assert.True(State.Get<StateCheckAdOverride>().IsActive);
+            Assert.Equal("Ads/Banner", AdManager.PathOriginal);
+            Assert.Equal("Ads/Banner_CH", AdManager.PathOverride);
+        }
+
+        // "--" is no country, so the player's location decides, again on each profile save.
+        [Fact]
+        public void UnknownCountryLeavesTheOverrideToTheLocation()
+        {
+            ProfileManager profiles = State.Get<ProfileManager>();
+            profiles.CurrentProfile.Player.RawLocation = 1;
+            ServerUp("--");
+            StartRoot("StateCheckAdOverride");
+            Until(() => State.Get<StateGetCountry>().FinishedBatchRequest != null);
+            Assert.Null(Cached);
+            Assert.Null(AdManager.PathOverride);
+
+            profiles.CurrentProfile.Player.RawLocation = 2;
+            profiles.SaveConfig();
+            Assert.Equal("Ads/Banner_CH", AdManager.PathOverride);
+        }
+
+        private StateGameMenuActivateSingleTrack Activate(RootNode root, string track)
+        {
+            StateGameMenuActivateSingleTrack single = State.Get<StateGameMenuActivateSingleTrack>();
+            single.Track = track;
+            root?.AddChild(single);
+            return single;
+        }
+
+        [Fact]
+        public void ActiveTrackIsEnabledAndLaterChecksUseTheCalendarWithoutRequest()
+        {
+            State.Get<ProfileManager>().Login("anna", "pw");
+            ServerUp("AT");
+            StateGameMenuActivateSingleTrack single = Activate(null, "Summit");
+            RootNode root = StartRoot("StateGameMenuActivateSingleTrack");
+            Frames();
+            Assert.Contains("Activating Summit...", Screen);
+            Until(() => Screen.Contains("Summit is enabled."));
+            Assert.Equal(1, State.Get<IabManager>().Inventory.Products["activatetrack/Summit"]);
+            Click("OK");
+            Assert.False(single.IsActive);
+
+            server.Dispose();
+            Activate(root, "Glacier");
+            Frames();
+            Assert.Contains("Glacier is not enabled yet. It starts on ", Screen);
+            Click("OK");
+            Activate(root, "Valley");
+            Frames();
+            Assert.Contains("There is no competition on Valley.", Screen);
+        }
+
+        [Fact]
+        public void ServerDownFailsTheUpdateUnlessTheActivatorIsOff()
+        {
+            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", "0");
+            StateGameMenuActivateSingleTrack single = Activate(null, "Summit");
+            RootNode root = StartRoot("StateGameMenuActivateSingleTrack");
+            Frames();
+            Assert.False(single.IsActive);
+            Assert.Equal(StateGameMenuActivateTracks.ActivationResult.RESULT_TRACK_ACTIVE, single.Result);
+
+            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", null);
+            Activate(root, "Summit");
+            Until(() => Screen.Contains("The competition calendar could not be updated."));
+            Assert.Empty(State.Get<IabManager>().Inventory.Products);
+        }
+
+        // Glacier starts at 2090-01-01 00:00 UTC; the server's time is an hour before it.
+        [Fact]
+        public void TrackIsInPastOnceTheCalendarIsOlderThanTheWaitForItsStart()
+        {
+            State.Get<StateServerTimeManager>().ServerTimeLocal = new DateTime(2089, 12, 31, 23, 0, 0, DateTimeKind.Utc).ToLocalTime();
+            Tracks.TracksToTest = new List<string> { "Summit", "Valley", "Glacier" };
+            Tracks.RealtimeSinceLastCalendar = LOG.GetRealTime() - 3500;
+            Assert.False(Tracks.IsAnyTrackInPast());
+            Tracks.RealtimeSinceLastCalendar = LOG.GetRealTime() - 3700;
+            Assert.True(Tracks.IsAnyTrackInPast());
+            Tracks.TracksToTest = new List<string> { "Summit", "Valley" };
+            Assert.False(Tracks.IsAnyTrackInPast());
+        }
+
+        [Theory]
+        [InlineData(-1, 1, false, true)]
+        [InlineData(1, 2, false, false)]
+        [InlineData(-2, -1, false, false)]
+        [InlineData(-1, 1, true, false)]
+        public void TrackIsActiveOnlyStrictlyBetweenStartAndEndOfATournamentNotOver(int startMinutes, int endMinutes, bool over, bool active)
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            if (over)
+            {
+                State.Get<StateGameRaceNewGame>().TournamentsThatAreOver.Add(7);
+            }
+            XmlTrackActivatorEntry entry = new XmlTrackActivatorEntry { Id = 7, StartTime = now + startMinutes * 60000, EndTime = now + endMinutes * 60000 };
+            Assert.Equal(active, Tracks.CheckTrackActivator(entry));
+            Assert.False(Tracks.CheckTrackActivator(null));
+        }
+
+        // The results are keyed by track, so a track given twice stops the check before any request.
+        [Fact]
+        public void TrackGivenTwiceStopsTheCheck()
+        {
+            List<string> errors = new List<string>();
+            Action<string, string, LogType> listen = (message, stack, type) => errors.Add(message);
+            Application.logMessageReceived += listen;
+            Tracks.TracksToTest = new List<string> { "Summit", "Summit" };
+            StartRoot("StateGameMenuActivateTracks");
+            Frames();
+            Application.logMessageReceived -= listen;
+            Assert.Single(Tracks.Results);
+            Assert.False(State.Get<StateNetworkTransfer>().IsActive);
+            Assert.Contains(errors, error => error.Contains("same key"));
         }
     }
 }
