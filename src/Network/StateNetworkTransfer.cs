@@ -13,6 +13,9 @@ public class StateNetworkTransfer : State
 
     private List<MessageWrapper> sent = new List<MessageWrapper>();
 
+    /// <summary>The messages of the transfer being started, sent from the next update on.</summary>
+    private List<MessageWrapper> starting;
+
     /// <summary>Shown while sending instead of the default text; cleared after each transfer.</summary>
     public string CustomSendingText;
 
@@ -73,9 +76,8 @@ public class StateNetworkTransfer : State
     {
         base.ReachState();
         StopAllCoroutines();
-        sent = queue;
+        starting = queue;
         queue = new List<MessageWrapper>();
-        HadError = false;
         StartCoroutine(Send());
     }
 
@@ -88,6 +90,11 @@ public class StateNetworkTransfer : State
 
     private IEnumerator Send()
     {
+        // The last transfer's results stay readable until then, so a parent that shows this state
+        // again while it reads them (as in its OnChildClose) still reads them all.
+        yield return null;
+        sent = starting;
+        HadError = false;
         string url = ServerUrl();
         foreach (MessageWrapper message in sent)
         {
