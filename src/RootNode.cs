@@ -8,6 +8,12 @@ public class RootNode : ControlNode
 {
     private static readonly string[] StartSequence = { "StatePreInitCopyProtection", "StateInitApplication", "StateCheckCountry", "StateCheckAdOverride", "StateGameMenuInit" };
 
+    /// <summary>
+    /// States of the start that stay open to keep watching (the ad override checks again when the
+    /// profile changes): the next state is shown beside them.
+    /// </summary>
+    private static readonly string[] Background = { "StateCheckAdOverride" };
+
     /// <summary>The state shown first. Later states of the start follow it.</summary>
     public string FirstState = StartSequence[0];
 
