@@ -15,48 +15,11 @@ namespace Game.Tests
 {
     public class ConfigTests : World
     {
-        private readonly List<string> errors = new List<string>();
-
-        private GameServer server;
-
-        public ConfigTests()
+        // The country check after the start passes on the cached country.
+        private GameServer UpdateServer(bool running = true, string folder = null)
         {
-            Application.logMessageReceived += Heard;
-            // The calendars of the edition are kept in the saved user config, so each test starts
-            // from the shipped config.
-            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
-        }
-
-        private void Heard(string message, string stack, LogType type)
-        {
-            if (type == LogType.Error)
-            {
-                errors.Add(message);
-            }
-        }
-
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= Heard;
-            server?.Dispose();
-            foreach (string setting in new[] { "GAME_UPDATE_URL", "GAME_FEATURES" })
-            {
-                Environment.SetEnvironmentVariable(setting, null);
-            }
-            base.Dispose();
-        }
-
-        // The update URL points at a free port, where the stand-in server runs when asked.
-        private int UpdateServerAt(int port, bool running, string folder = null)
-        {
-            Environment.SetEnvironmentVariable("GAME_UPDATE_URL", "http://127.0.0.1:" + port + "/update");
-            new XmlPrefs().Put("c", "AT"); // the country check after the start passes on the cached country
-            if (running)
-            {
-                server = new GameServer(port, folder ?? ResourceTextFile.Folder);
-                server.Start();
-            }
-            return port;
+            new XmlPrefs().Put("c", "AT");
+            return StartServer(running, folder: folder);
         }
 
         private static XmlGameEdition Edition
@@ -67,7 +30,7 @@ namespace Game.Tests
         [Fact]
         public void AppInitLoadsTheConfigFromTheServerAndMovesOn()
         {
-            UpdateServerAt(GameServer.FreePort(), true);
+            UpdateServer();
             StartRoot("StateInitApplication");
             Until(() => State.Get<StateGameMenuMain>().enabled);
             Assert.False(State.Get<StateInitApplication>().enabled);
@@ -78,14 +41,14 @@ namespace Game.Tests
         [Fact]
         public void ServerDownShowsRetryScreenAndRetryLoadsOnceItIsUp()
         {
-            int port = UpdateServerAt(GameServer.FreePort(), false);
+            GameServer server = UpdateServer(false);
             StartRoot("StateInitApplication");
             Until(() => Player.Lines.Contains("[OK]"));
             Assert.True(State.Get<ErrorPopup>().enabled);
             Assert.Equal(new[] { "Download failed", "[Retry]", "[Cancel]" }, Player.Lines.Intersect(new[] { "Download failed", "[Retry]", "[Cancel]" }));
             Assert.Contains(Player.Lines, line => line.StartsWith("Fatal network error: Connection refused"));
             Assert.False(MagicApplication.ag().au());
-            UpdateServerAt(port, true);
+            server.Start();
             Click("OK");
             Click("Retry");
             Until(() => State.Get<StateGameMenuMain>().enabled);
@@ -97,7 +60,7 @@ namespace Game.Tests
             string folder = Path.Combine(DataPath, "update");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, AppConfig.FileName), "<AppConfig><NoSuchSection /></AppConfig>");
-            UpdateServerAt(GameServer.FreePort(), true, folder);
+            UpdateServer(folder: folder);
             StartRoot("StateInitApplication");
             Until(() => Player.Lines.Contains("[OK]"));
             Assert.True(State.Get<MessagePopup>().enabled);
@@ -148,7 +111,7 @@ namespace Game.Tests
             Assert.Null(packages.GetPackageTemplate(Target.WebPlayerStreamed, "ski"));
             // "sounds" is not in the bundle section: logged and left out; "avatars" is above level 0.
             Assert.Equal(new[] { "tracks" }, package.GetBundles(Target.StandaloneLinux, t => true, 0).Select(b => b.Id));
-            Assert.Contains("[BUILD] bundle sounds not defined in SectionBundles", errors);
+            Assert.Contains("[BUILD] bundle sounds not defined in SectionBundles", Errors);
             Assert.Equal(2, package.GetBundles(Target.StandaloneLinux, t => t != Deploy.PRECACHED, 1).Count());
         }
 
@@ -191,7 +154,7 @@ namespace Game.Tests
             Assert.Equal(new DateTime(2024, 1, 1), entries[0].StartDateUtc);
             Assert.Equal(new DateTime(2090, 1, 1).ToLocalTime(), entries[2].LocalStartDate);
             Assert.True(entries[2].LocalEndDate > DateTime.Now && !entries[2].IsEnabled);
-            Environment.SetEnvironmentVariable("GAME_FEATURES", "LocalTrackActivation,EnableAllGroupTracks");
+            Set("GAME_FEATURES", "LocalTrackActivation,EnableAllGroupTracks");
             Assert.True(entries[2].IsEnabled);
             Assert.True(calendar.UpdateXml("v2"));
             Assert.False(calendar.UpdateXml("v2"));
@@ -202,12 +165,12 @@ namespace Game.Tests
         [Fact]
         public void SignedDataThatIsNotValidGivesTheDecodeErrors()
         {
-            Environment.SetEnvironmentVariable("GAME_FEATURES", "");
+            Set("GAME_FEATURES", "");
             XmlTrackActivatorContainer calendar = State.Get<UserConfigManager>().Config.TrackActivation;
             Assert.Null(calendar.GetDecoded());
             Assert.False(calendar.UpdateXml("not base64!"));
             Assert.False(calendar.UpdateXml(Convert.ToBase64String(new byte[127])));
-            Assert.Equal(new[] { "decode error 2", "decode error 1", "decode error 2" }, errors.Select(e => e.Substring(10)));
+            Assert.Equal(new[] { "decode error 2", "decode error 1", "decode error 2" }, Errors.Select(e => e.Substring(10)));
             XmlAchievementConfig achievements = State.Get<UserConfigManager>().Config.AchievementConfig;
             Assert.False(achievements.UpdateData("%"));
             Assert.False(achievements.HasData);
@@ -234,7 +197,7 @@ namespace Game.Tests
             button.transform.SetParent(panel.transform);
             PlaymodePersistScript unset = button.AddComponent<PlaymodePersistScript>();
             Assert.Null(unset.ScenePath ?? unset.ObjectIdentifier);
-            Assert.Contains("[GENERAL] AssetBundleManager.CurrentlyLoadedScene is NULL", errors);
+            Assert.Contains("[GENERAL] AssetBundleManager.CurrentlyLoadedScene is NULL", Errors);
             State.Get<AssetBundleManager>().CurrentlyLoadedScene = State.Get<ApplicationArguments>().Package.Scenes[1];
             PlaymodePersistScript script = button.AddComponent<PlaymodePersistScript>();
             Assert.Equal("Scenes/Race/Valley", script.ScenePath);

@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Game modes run as the race loop runs them: a mode over a racer, stepped once per tick.</summary>
-    public class GameplayTests
+    public class GameplayTests : World
     {
         /// <summary>A racer of 10 ticks a second (replayed events lag 3 ticks), with (tick, code, value) events.</summary>
         private static T Race<T>(T mode, params int[] events) where T : CT
@@ -43,32 +43,25 @@ namespace Game.Tests
         [InlineData("other, aif", 33)]
         public void ReplaySteeringReplaysTheRecordedInputBehindTheRacer(string features, int flagged)
         {
-            Environment.SetEnvironmentVariable("GAME_FEATURES", features);
-            try
-            {
-                Cw mode = Race(new Cw(), 2, 0, 11, 2, 4, 44, 2, 2, 22, 2, 3, 33, 4, 1, 50);
-                Steps(mode, 5);
-                Assert.Equal(new[] { 0, 109 }, new[] { mode.NZ, mode.NY });
-                Steps(mode, 1);
-                Assert.Equal(new[] { 11, 44, 22, flagged, 133 }, new[] { mode.NZ, mode.Ny, mode.NX, mode.Nx, mode.NY });
-                Steps(mode, 2);
-                Assert.Equal(174 + 50, mode.NY);
+            Set("GAME_FEATURES", features);
+            Cw mode = Race(new Cw(), 2, 0, 11, 2, 4, 44, 2, 2, 22, 2, 3, 33, 4, 1, 50);
+            Steps(mode, 5);
+            Assert.Equal(new[] { 0, 109 }, new[] { mode.NZ, mode.NY });
+            Steps(mode, 1);
+            Assert.Equal(new[] { 11, 44, 22, flagged, 133 }, new[] { mode.NZ, mode.Ny, mode.NX, mode.Nx, mode.NY });
+            Steps(mode, 2);
+            Assert.Equal(174 + 50, mode.NY);
 
-                CT.Cu saved = mode.A();
-                saved.a(mode);
-                Steps(mode, 2);
-                mode.nI.qV.a().LN.Add(5, 0, 99);
-                saved.A(mode);
-                Steps(mode, 1);
-                Assert.Equal(new[] { 11, 220 + 50 }, new[] { mode.NZ, mode.NY });
-                mode.nI.qV.a().LN.Add(5, 0, 99);
-                Steps(mode, 1);
-                Assert.Equal(99, mode.NZ);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_FEATURES", null);
-            }
+            CT.Cu saved = mode.A();
+            saved.a(mode);
+            Steps(mode, 2);
+            mode.nI.qV.a().LN.Add(5, 0, 99);
+            saved.A(mode);
+            Steps(mode, 1);
+            Assert.Equal(new[] { 11, 220 + 50 }, new[] { mode.NZ, mode.NY });
+            mode.nI.qV.a().LN.Add(5, 0, 99);
+            Steps(mode, 1);
+            Assert.Equal(99, mode.NZ);
         }
 
         [Theory]
@@ -123,7 +116,6 @@ namespace Game.Tests
         /// <summary>Time attack on the shipped bonus times (Valley: 5 s to start, 3.5 s for its one checkpoint, 0.25 off per lap).</summary>
         private static Cx TimeAttack(string track, double ticks, double speed, params double[] checkpoints)
         {
-            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
             Cx mode = new Cx(track) { nI = new c.cJ(ticks, speed) };
             mode.Ns.AddRange(checkpoints);
             return mode;
@@ -197,21 +189,6 @@ namespace Game.Tests
     /// <summary>Duels waiting in the offline profiles, and who won a duel.</summary>
     public class DuelTests : World
     {
-        private readonly List<string> logged = new List<string>();
-
-        public DuelTests()
-        {
-            Application.logMessageReceived += Heard;
-        }
-
-        private void Heard(string message, string stack, LogType type) => logged.Add(message);
-
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= Heard;
-            base.Dispose();
-        }
-
         private static PendingDuels Pending
         {
             get { return ((XmlGameOfflineProfiles)State.Get<OfflineProfileManager>().Config).PendingDuels; }
@@ -244,7 +221,7 @@ namespace Game.Tests
             PendingDuels pending = new PendingDuels { DuelSelection = { Encoded("carl"), Encoded("anna&" + good + ";no duel!") } };
             Assert.Equal("anna:7", Described(pending.GetPendingDuels()));
             Assert.Equal(new[] { Encoded("anna&" + good + ";no duel!") }, pending.DuelSelection);
-            Assert.Contains(logged, l => l.Contains("duel string is corrupt"));
+            Assert.Contains(Logged, l => l.Contains("duel string is corrupt"));
         }
 
         [Theory]
@@ -264,7 +241,7 @@ namespace Game.Tests
         public void WithoutAReplayNobodyWinsAndItIsLogged()
         {
             Assert.False(new XmlGameOfflineProfile { Replay = new DuelReplay { Player1 = new DuelReplay.Racer() } }.Player1Won());
-            Assert.Contains(logged, l => l.Contains("DuelReplay.HasPlayer1Won data is null"));
+            Assert.Contains(Logged, l => l.Contains("DuelReplay.HasPlayer1Won data is null"));
         }
     }
 }

@@ -10,22 +10,12 @@ namespace Game.Tests
 {
     public class LoginTests : World
     {
-        private static readonly string Shipped = new ResourceTextFile(AppConfig.FileName, false).Load();
-
-        private readonly GameServer server = new GameServer(GameServer.FreePort(), ResourceTextFile.Folder);
+        private readonly GameServer server;
 
         public LoginTests()
         {
-            AppConfig.Load(Shipped.Replace("127.0.0.1:8642/game", "127.0.0.1:" + server.Port + "/game"));
-            server.Start();
+            server = StartServer();
             Profiles.Login("anna", "pw");
-        }
-
-        public override void Dispose()
-        {
-            server.Dispose();
-            AppConfig.Load(Shipped);
-            base.Dispose();
         }
 
         private static ProfileManager Profiles
@@ -43,16 +33,6 @@ namespace Game.Tests
         {
             return server.Received.Where(form => form["message"] == message)
                 .Select(form => string.Join("&", form.Where(f => f.Key != "message" && f.Key != "player").Select(f => f.Key + "=" + f.Value))).ToList();
-        }
-
-        private class Ear : ControlNode
-        {
-            public readonly List<object> Heard = new List<object>();
-
-            public override void OnEvent(object message, ref bool handled)
-            {
-                Heard.Add(message);
-            }
         }
 
         private void LogIn()

@@ -8,37 +8,27 @@ namespace Game.Tests
 {
     public class NetworkTests : World
     {
-        private static readonly string Shipped = new ResourceTextFile(AppConfig.FileName, false).Load();
-
-        private readonly int port = GameServer.FreePort();
-
-        private GameServer server;
+        private readonly GameServer server;
 
         public NetworkTests()
         {
-            Allow("");
+            server = StartServer(false);
         }
 
         public override void Dispose()
         {
-            server?.Dispose();
-            Environment.SetEnvironmentVariable("GAME_SKIP_BUTTON", null);
-            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", null);
             AdManager.SetupOverrides(null, null);
-            AppConfig.Load(Shipped);
             base.Dispose();
         }
 
-        // The shipped config with the game server at the test's port and the allowed countries.
+        // The config with the game server at the test's server and the allowed countries.
         private void Allow(string countries)
         {
-            AppConfig.Load(Shipped.Replace("127.0.0.1:8642/game", "127.0.0.1:" + port + "/game")
-                .Replace("RestrictedCountries=\"\"", "RestrictedCountries=\"" + countries + "\""));
+            AppConfig.Load(ServerConfig.Replace("RestrictedCountries=\"\"", "RestrictedCountries=\"" + countries + "\""));
         }
 
         private void ServerUp(string country)
         {
-            server = new GameServer(port, ResourceTextFile.Folder);
             server.Data["country"] = country;
             server.Start();
         }
@@ -125,23 +115,13 @@ namespace Game.Tests
         [Fact]
         public void SkipButtonShowsWhenTheConfigEnablesItAndMovesOn()
         {
-            Environment.SetEnvironmentVariable("GAME_SKIP_BUTTON", "1");
+            Set("GAME_SKIP_BUTTON", "1");
             StartRoot("StateCheckCountry");
             Frames();
             Assert.Contains("[Skip]", Screen);
             Click("Skip");
             Assert.False(Check.IsActive);
             Assert.True(State.Get<StateGameMenuInit>().IsActive);
-        }
-
-        private class Ear : ControlNode
-        {
-            public readonly List<object> Heard = new List<object>();
-
-            public override void OnEvent(object message, ref bool handled)
-            {
-                Heard.Add(message);
-            }
         }
 
         // The calendar is stored as the server sent it; the local calendar gives its tracks.
@@ -255,14 +235,14 @@ namespace Game.Tests
         [Fact]
         public void ServerDownFailsTheUpdateUnlessTheActivatorIsOff()
         {
-            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", "0");
+            Set("GAME_TRACK_ACTIVATOR", "0");
             StateGameMenuActivateSingleTrack single = Activate(null, "Summit");
             RootNode root = StartRoot("StateGameMenuActivateSingleTrack");
             Frames();
             Assert.False(single.IsActive);
             Assert.Equal(StateGameMenuActivateTracks.ActivationResult.RESULT_TRACK_ACTIVE, single.Result);
 
-            Environment.SetEnvironmentVariable("GAME_TRACK_ACTIVATOR", null);
+            Set("GAME_TRACK_ACTIVATOR", null);
             Activate(root, "Summit");
             Until(() => Screen.Contains("The competition calendar could not be updated."));
             Assert.Empty(State.Get<IabManager>().Inventory.Products);
@@ -303,16 +283,12 @@ namespace Game.Tests
         [Fact]
         public void TrackGivenTwiceStopsTheCheck()
         {
-            List<string> errors = new List<string>();
-            Action<string, string, LogType> listen = (message, stack, type) => errors.Add(message);
-            Application.logMessageReceived += listen;
             Tracks.TracksToTest = new List<string> { "Summit", "Summit" };
             StartRoot("StateGameMenuActivateTracks");
             Frames();
-            Application.logMessageReceived -= listen;
             Assert.Single(Tracks.Results);
             Assert.False(State.Get<StateNetworkTransfer>().IsActive);
-            Assert.Contains(errors, error => error.Contains("same key"));
+            Assert.Contains(Logged, error => error.Contains("same key"));
         }
     }
 }

@@ -11,22 +11,6 @@ namespace Game.Tests
 {
     public class ProfileTests : World
     {
-        private readonly List<string> logged = new List<string>();
-
-        public ProfileTests()
-        {
-            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
-            Application.logMessageReceived += Heard;
-        }
-
-        private void Heard(string message, string stack, LogType type) => logged.Add(message);
-
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= Heard;
-            base.Dispose();
-        }
-
         private class Listener : ControlNode
         {
             public readonly List<object> Messages = new List<object>();
@@ -152,8 +136,8 @@ namespace Game.Tests
             Assert.Equal(4, Progress.GetProgressByKey("1_valley"));
             Assert.Equal(new[] { "1", "1_valley" }, Progress.GetKeysForId(1));
             Progress.LogProgress();
-            Assert.Contains(logged, l => l.EndsWith("First race: key=1_valley value=4"));
-            Assert.Contains(logged, l => l.EndsWith("First purchase: key=7 value=1"));
+            Assert.Contains(Logged, l => l.EndsWith("First race: key=1_valley value=4"));
+            Assert.Contains(Logged, l => l.EndsWith("First purchase: key=7 value=1"));
             Progress.ResetProgress(1, "1_valley");
             Assert.Equal(5, Progress.GetProgressById(1));
             Assert.Equal(0, Progress.GetEntryProgress(1, "valley"));
@@ -213,7 +197,7 @@ namespace Game.Tests
             XmlProgress progress = new XmlProgress();
             progress.FromServerString("id=run&value=2:1;id=lap&value=;broken;id=late&value=1:1", "anna");
             Assert.Equal(new[] { "run" }, progress.Entries.Select(d => d.Id));
-            Assert.Contains(logged, l => l.Contains("FromServerString error"));
+            Assert.Contains(Logged, l => l.Contains("FromServerString error"));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Magic.Game.Common.Profile;
@@ -16,24 +15,9 @@ namespace Game.Tests
             get { return (XmlGameUserConfig)State.Get<UserConfigManager>().Config; }
         }
 
-        // Tests elsewhere change the shipped edition's locations, so each test starts from the shipped config.
-        public ScreenTests()
-        {
-            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
-        }
-
         private static XmlPlayer Profile
         {
             get { return State.Get<ProfileManager>().CurrentProfile.Player; }
-        }
-
-        public override void Dispose()
-        {
-            foreach (string setting in new[] { "UNITY_LANGUAGE", "GAME_GOOGLE_MARKET", "GAME_BUILD_TARGET" })
-            {
-                Environment.SetEnvironmentVariable(setting, null);
-            }
-            base.Dispose();
         }
 
         [Fact]
@@ -65,7 +49,7 @@ namespace Game.Tests
         {
             foreach (string[] setting in settings.Split(' ').Select(setting => setting.Split('=')))
             {
-                Environment.SetEnvironmentVariable(setting[0], setting[1]);
+                Set(setting[0], setting[1]);
             }
             StartRoot("StateGameMenuLicense");
             Frames(2);

@@ -13,65 +13,22 @@ namespace Game.Tests
 {
     public class TrackingTests : World
     {
-        private readonly List<string> log = new List<string>();
-
-        private GameServer server;
-
-        public TrackingTests()
+        private int Mentions(string part)
         {
-            Application.logMessageReceived += Heard;
-            AppConfig.Load(new ResourceTextFile(AppConfig.FileName, false).Load());
-        }
-
-        private void Heard(string message, string stack, LogType type)
-        {
-            log.Add(message);
-        }
-
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= Heard;
-            server?.Dispose();
-            foreach (string setting in new[] { "GAME_UPDATE_URL", "GAME_BUILD_TARGET", "GAME_KIOSK", "UNITY_EDITOR" })
-            {
-                Environment.SetEnvironmentVariable(setting, null);
-            }
-            base.Dispose();
-        }
-
-        private static void Set(string setting, string value)
-        {
-            Environment.SetEnvironmentVariable(setting, value);
-        }
-
-        // The update URL, and with it the tracking host, points at a free port; the server runs there when asked.
-        private int ServerAt(int port, bool running = true)
-        {
-            Set("GAME_UPDATE_URL", "http://127.0.0.1:" + port + "/update");
-            if (running)
-            {
-                server = new GameServer(port, ResourceTextFile.Folder);
-                server.Start();
-            }
-            return port;
-        }
-
-        private int Logged(string part)
-        {
-            return log.Count(line => line.Contains(part));
+            return Logged.Count(line => line.Contains(part));
         }
 
         [Fact]
         public void StartAsksForTheUnlockListAndOffersRetryAndExitAfterTheRefusal()
         {
-            ServerAt(GameServer.FreePort());
+            StartServer();
             new GameObject("Root").AddComponent<RootNode>();
             Until(() => Screen.Contains("[Exit]"));
             Assert.Equal(new[] { "403 Forbidden", "[Retry Unlocking]", "[Exit]" }, Player.Lines);
             Click("Retry Unlocking");
             Frames();
             Until(() => Screen.Contains("[Exit]"));
-            Assert.Equal(2, Logged("looking for 1200_cp.bin"));
+            Assert.Equal(2, Mentions("looking for 1200_cp.bin"));
             Click("Exit");
             Assert.True(Player.QuitRequested);
             Assert.False(State.Get<StateInitApplication>().enabled);
@@ -110,12 +67,12 @@ namespace Game.Tests
             ControlNode.Broadcast(new AndroidBackEvent(), true);
             Set("GAME_BUILD_TARGET", "WebPlayerStreamed");
             web.OpenUrl("http://127.0.0.1/it's");
-            Assert.Equal(0, Logged("onBackPressed"));
+            Assert.Equal(0, Mentions("onBackPressed"));
             Set("GAME_BUILD_TARGET", "iPhone");
             ControlNode.Broadcast(new AndroidBackEvent(), true);
-            Assert.Equal(1, Logged("native WebViewPlugin.onBackPressed"));
-            Assert.Equal(1, Logged("OpenURL http://127.0.0.1/a"));
-            Assert.Equal(1, Logged("ExternalEval window.open('http://127.0.0.1/it\\'s', 'Ski Race')"));
+            Assert.Equal(1, Mentions("native WebViewPlugin.onBackPressed"));
+            Assert.Equal(1, Mentions("OpenURL http://127.0.0.1/a"));
+            Assert.Equal(1, Mentions("ExternalEval window.open('http://127.0.0.1/it\\'s', 'Ski Race')"));
             string added = "target=desktop&lang=" + State.Get<UserConfigManager>().Config.Language + "&app=com.example.skirace&platform=StandaloneLinux";
             Assert.Equal(new[] { "http://127.0.0.1/news?" + added, "http://127.0.0.1/n?a=1&" + added }, new[] { url, query });
         }
@@ -123,11 +80,11 @@ namespace Game.Tests
         [Fact]
         public void PixelsSendTheInstallPixelOnceAndTheirEvents()
         {
-            ServerAt(GameServer.FreePort());
+            GameServer server = StartServer();
             StartRoot("Pixels");
             Frames();
             Pixels first = State.Get<Pixels>();
-            Assert.Equal(1, Logged("SendMessage('Pixels', 'SetParameters', document.location.search)"));
+            Assert.Equal(1, Mentions("SendMessage('Pixels', 'SetParameters', document.location.search)"));
             first.gameObject.SendMessage("SetParameters", "?flag");
             Assert.False(first.enabled);
             StartRoot("Pixels");
@@ -151,7 +108,7 @@ namespace Game.Tests
         [Fact]
         public void SamplerSendsStatsOneAtATimeInKioskRetriesFailuresAndIsGoneElsewhere()
         {
-            int port = ServerAt(GameServer.FreePort());
+            GameServer server = StartServer();
             GameObject plain = new GameObject("Sampler");
             plain.AddComponent<DistributionCurveSampler>();
             DistributionCurveSampler.RequestDistribuationCurveSample(() => "&d=0");
@@ -166,8 +123,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "&d=1", "&d=2" }, server.Tracked.Select(p => p.Substring(p.Length - 4)));
             server.Dispose();
             DistributionCurveSampler.RequestDistribuationCurveSample(() => "&d=3");
-            Until(() => Logged("Error sending stats") >= 2);
-            ServerAt(port);
+            Until(() => Mentions("Error sending stats") >= 2);
+            server = StartServer(port: server.Port);
             Until(() => server.Tracked.Count == 1);
             Assert.Equal("/datasink/DistributionCurve?cmd=sendDistanceData&d=3", server.Tracked.Single());
         }
@@ -179,8 +136,9 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
             File.WriteAllText(feed, "<rss version=\"2.0\" xmlns:atom=\"http://www.w3.org/2005/Atom\"><channel>"
                 + string.Concat(Enumerable.Range(0, 12).Select(i => "<item>" + (i == 1 ? "" : "<title>T" + i + "</title>") + (i == 2 ? "" : "<link>L" + i + "</link>") + "</item>")) + "</channel></rss>");
-            string url = "http://127.0.0.1:" + ServerAt(GameServer.FreePort()) + "/news";
+            GameServer server = StartServer();
             server.NewsFile = feed;
+            string url = server.Url + "/news";
             int loaded = 0;
             StateGameMenuLoadingNews news = null;
             Action<string> load = address =>
@@ -210,7 +168,7 @@ namespace Game.Tests
             StateGameMenuLoadingNews.TIMEOUT_S = timeout;
             silent.Stop();
             Assert.Equal(2, loaded);
-            Assert.Equal(1, Logged("timed out"));
+            Assert.Equal(1, Mentions("timed out"));
         }
 
         private static long InDays(double days)
@@ -247,12 +205,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "newtracksummit", "newtrackglacier", "tournamentstartsummit", "tournamentstartforest", "salestartskis0", "saleendskis0" }, ids);
             List<string> texts = State.Get<UserConfigManager>().Config.ScheduledNotifications[4].GetTranslations();
             Assert.Equal(new[] { "Sale: Racing skis 30%25 off", "Sale", "Racing skis: 30%25 off for 48 hours." }, texts);
-            Assert.Equal(6, Logged("native PushMessagePlugin.ScheduleAlarm("));
+            Assert.Equal(6, Mentions("native PushMessagePlugin.ScheduleAlarm("));
             StateScheduleNotifications state = State.Get<StateScheduleNotifications>();
             state.enabled = false;
             state.enabled = true;
             Assert.False(state.enabled);
-            Assert.Equal(6, Logged("native PushMessagePlugin.ScheduleAlarm("));
+            Assert.Equal(6, Mentions("native PushMessagePlugin.ScheduleAlarm("));
         }
 
         [Fact]
