@@ -291,13 +291,6 @@ namespace UnityEngine
             hasChanged = true;
         }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public Vector3 localPosition
         {
             get { return localPos; }
@@ -342,11 +335,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            return pixels[y * width + x];
         }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -89,10 +89,6 @@ namespace UnityEngine
         {
             return Uri.UnescapeDataString(s.Replace('+', ' '));
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     /// <summary>Small saved values, kept as key=value lines in PlayerPrefs.txt under persistentDataPath.</summary>
@@ -124,11 +120,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Values.TryGetValue(key, out string value) ? value : defaultValue;
@@ -137,12 +128,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-            Save();
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
             Save();
         }
 
