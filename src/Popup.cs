@@ -115,6 +115,6 @@ public class StateInitBackground : State
     /// <summary>The splash picture: art is not shipped, so a blank placeholder named after its file.</summary>
     public static Texture2D g(string file)
     {
-        return new Texture2D(1, 1) { name = file };
+        return (Texture2D)AssetBundleManager.Load(null, file, false);
     }
 }

@@ -20,7 +20,7 @@ namespace Magic.Gui.Unity.Controls
         /// <summary>Builds the layout and binds the owner's fields; a missing field is an error unless marked [OptionalField].</summary>
         public static Control Read(State owner, string name, object arg)
         {
-            Control root = Build(XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "Gui", name + ".xml")).Root);
+            Control root = Build(XDocument.Load(Path.Combine(ResourceTextFile.Folder, "Gui", name + ".xml")).Root);
             Control[] controls = root.GetAllControlsByType<Control>().Prepend(root).ToArray();
             foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
             {
