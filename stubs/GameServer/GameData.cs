@@ -26,9 +26,9 @@ public sealed partial class GameServer
             Data[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
         }
         Data["country"] = Environment.GetEnvironmentVariable("GAME_SERVER_COUNTRY") ?? Data.GetValueOrDefault("country", "--");
-        Messages["GetCountry"] = form => new Dictionary<string, string> { ["country"] = Data["country"] };
-        Messages["NetworkCalendar"] = form => new Dictionary<string, string> { ["calendar"] = Data.GetValueOrDefault("calendar", "") };
-        Messages["GetServerTime"] = form => new Dictionary<string, string>();
+        On("GetCountry", form => Answer("country", Data["country"]));
+        On("NetworkCalendar", form => Answer("calendar", Data.GetValueOrDefault("calendar", "")));
+        On("GetServerTime", form => Answer());
         Routes["/game"] = AnswerMessage;
     }
 

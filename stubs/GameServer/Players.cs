@@ -10,7 +10,7 @@ using System.Linq;
 
 public sealed partial class GameServer
 {
-    /// <summary>The forms of the player messages received, oldest first.</summary>
+    /// <summary>The forms of the messages received, oldest first.</summary>
     public readonly ConcurrentQueue<Dictionary<string, string>> Received = new ConcurrentQueue<Dictionary<string, string>>();
 
     private void AddPlayerMessages()

@@ -1,5 +1,4 @@
-// Stand-in for the news feed, the tracking-pixel host and the stats datasink; also keeps the
-// copy-protection unlock list off the update folder.
+// Stand-in for the news feed, the tracking-pixel host and the stats datasink.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -15,19 +14,11 @@ public sealed partial class GameServer
 
     private void AddTrackingRoutes()
     {
-        Func<HttpListenerRequest, Reply> update = Routes["/update/"];
-        Routes["/update/"] = request => IsUnlockList(request.Url.AbsolutePath) ? Reply.Text("the unlock list is not served", 403) : update(request);
         Routes["/news"] = request => File.Exists(NewsFile)
             ? new Reply { ContentType = "application/rss+xml; charset=utf-8", Body = File.ReadAllBytes(NewsFile) }
             : Reply.Text("no news feed", 404);
         Routes["/b"] = request => request.Url.AbsolutePath == "/b" ? Track(request) : Reply.Text("not found", 404);
         Routes["/datasink/"] = Track;
-    }
-
-    /// <summary>The copy-protection list (&lt;revision&gt;_cp.bin) and its signature.</summary>
-    private static bool IsUnlockList(string path)
-    {
-        return path.EndsWith("_cp.bin", StringComparison.OrdinalIgnoreCase) || path.EndsWith("_cp.signature.bin", StringComparison.OrdinalIgnoreCase);
     }
 
     private Reply Track(HttpListenerRequest request)
