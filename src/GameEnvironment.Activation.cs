@@ -3,7 +3,7 @@ public static partial class GameEnvironment
     /// <summary>Whether tracks are activated by the competition calendar (GAME_TRACK_ACTIVATOR=0 turns it off).</summary>
     public static bool TrackActivator
     {
-        get { return Get("GAME_TRACK_ACTIVATOR", "1") == "1"; }
+        get { return Switch("GAME_TRACK_ACTIVATOR", true); }
     }
 }
 

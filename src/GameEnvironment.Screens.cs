@@ -3,7 +3,7 @@ public static partial class GameEnvironment
     /// <summary>Whether this build is sold in the Google market.</summary>
     public static bool GoogleMarket
     {
-        get { return Get("GAME_GOOGLE_MARKET", "1") == "1"; }
+        get { return Switch("GAME_GOOGLE_MARKET", true); }
     }
 }
 

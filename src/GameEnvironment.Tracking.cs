@@ -9,7 +9,7 @@ public static partial class GameEnvironment
 
     public static bool KioskMode
     {
-        get { return Get("GAME_KIOSK", "0") == "1"; }
+        get { return Switch("GAME_KIOSK", false); }
     }
 
     /// <summary>Host and port that stand for the fixed hosts; by default the update server's.</summary>

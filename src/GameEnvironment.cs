@@ -12,6 +12,12 @@ public static partial class GameEnvironment
         return Environment.GetEnvironmentVariable(name) ?? fallback;
     }
 
+    /// <summary>A switch: "1" turns it on, anything else off; unset gives the default.</summary>
+    private static bool Switch(string name, bool fallback)
+    {
+        return Get(name, fallback ? "1" : "0") == "1";
+    }
+
     /// <summary>Base URL of the update server, without a trailing slash.</summary>
     public static string UpdateBaseUrl
     {
@@ -36,7 +42,7 @@ public static partial class GameEnvironment
 
     public static bool Development
     {
-        get { return Get("GAME_DEVELOPMENT", "0") == "1"; }
+        get { return Switch("GAME_DEVELOPMENT", false); }
     }
 
     /// <summary>Comma-separated feature flag names, any case; by default only the local track calendar.</summary>
