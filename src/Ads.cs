@@ -1,3 +1,5 @@
+// AdManager is a stand-in for the ad service, which is not rebuilt: it only keeps the override
+// paths that StateCheckAdOverride sets. The ad settings below it are the game's own.
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -115,8 +115,8 @@ public partial class ControlNode : MagicBehaviour
     }
 
     /// <summary>
-    /// Hands a message object to every enabled node until one marks it handled. The flag is kept
-    /// for the callers; every message goes to all nodes.
+    /// Hands a message object to every enabled node until one marks it handled; no node after
+    /// that one gets it. The flag is kept for the callers and changes nothing.
     /// </summary>
     public static void Broadcast(object message, bool toAll)
     {

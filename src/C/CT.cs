@@ -116,7 +116,7 @@ namespace C
 
         /// <summary>
         /// One racer tick: the setup on the first call, then the input, the racer's move, the update
-        /// and the checkpoint test. Nothing happens once the race is over.
+        /// and the checkpoint test while a checkpoint is ahead. Nothing happens once the race is over.
         /// </summary>
         public void Step()
         {
@@ -138,7 +138,7 @@ namespace C
             }
             nI.Tick();
             h();
-            if (!IsOver && Ns.Count > 0)
+            if (!IsOver && nc < Ns.Count)
             {
                 F();
             }

@@ -108,7 +108,7 @@ namespace Game.Tests
             Assert.Same(package, packages.GetPackageTemplate(Target.StandaloneWindows, "ski.free"));
             Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, "ski.demo.free"));
             Assert.Null(packages.GetPackageTemplate(Target.StandaloneLinux, ".ski"));
-            Assert.Null(packages.GetPackageTemplate(Target.WebPlayerStreamed, "ski"));
+            Assert.Null(packages.GetPackageTemplate(0, "ski"));
             // "sounds" is not in the bundle section: logged and left out; "avatars" is above level 0.
             Assert.Equal(new[] { "tracks" }, package.GetBundles(Target.StandaloneLinux, t => true, 0).Select(b => b.Id));
             Assert.Contains("[BUILD] bundle sounds not defined in SectionBundles", Errors);

@@ -163,6 +163,8 @@ namespace Game.Tests
             Assert.Equal(new[] { 1562, 1937 }, mismatch.nI.qV.a().LL);
             Assert.Empty(mismatch.Nt);
             Assert.Equal(3.0, mismatch.Nz);
+            Steps(mismatch, 50);
+            Assert.True(mismatch.IsOver);
         }
 
         [Fact]

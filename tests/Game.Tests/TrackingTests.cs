@@ -66,14 +66,17 @@ namespace Game.Tests
             web.AppendQueryParameters(ref query);
             ControlNode.Broadcast(new AndroidBackEvent(), true);
             Set("GAME_BUILD_TARGET", "WebPlayerStreamed");
-            web.OpenUrl("http://127.0.0.1/it's");
+            string page = "http://127.0.0.1/it's";
+            web.AppendQueryParameters(ref page);
+            web.OpenUrl(page);
             Assert.Equal(0, Mentions("onBackPressed"));
             Set("GAME_BUILD_TARGET", "iPhone");
             ControlNode.Broadcast(new AndroidBackEvent(), true);
             Assert.Equal(1, Mentions("native WebViewPlugin.onBackPressed"));
             Assert.Equal(1, Mentions("OpenURL http://127.0.0.1/a"));
-            Assert.Equal(1, Mentions("ExternalEval window.open('http://127.0.0.1/it\\'s', 'Ski Race')"));
-            string added = "target=desktop&lang=" + State.Get<UserConfigManager>().Config.Language + "&app=com.example.skirace&platform=StandaloneLinux";
+            string added = "target=desktop&lang=" + State.Get<UserConfigManager>().Config.Language + "&app=com.example.skirace&platform=";
+            Assert.Equal(1, Mentions("ExternalEval window.open('http://127.0.0.1/it\\'s?" + added + "WebPlayerStreamed', 'Ski Race')"));
+            added += "StandaloneLinux";
             Assert.Equal(new[] { "http://127.0.0.1/news?" + added, "http://127.0.0.1/n?a=1&" + added }, new[] { url, query });
         }
 
