@@ -3,7 +3,9 @@ using Magic.Game.Common.Profile;
 /// <summary>
 /// Logs the current profile in: its Init sends the login (nickname, password) together with what
 /// OnMessageSendAll adds, in one network transfer. When the transfer closes, OnMessageReceivedAll
-/// reads the replies, then OnLoginFinished ends the login; by default it closes this state.
+/// reads the replies. A good login hands the server's clock to the time manager, then
+/// OnLoginFinished ends the login; by default it closes this state. A refused login (or one with
+/// no answer) shows the transfer's error, and closing that closes this state.
 /// </summary>
 public class StateLoginProcedure : State
 {
@@ -21,10 +23,21 @@ public class StateLoginProcedure : State
     {
         base.OnChildClose(child);
         StateNetworkTransfer transfer = child as StateNetworkTransfer;
-        if (transfer != null && transfer.GetResult<Login>() != null)
+        Login login = transfer != null ? transfer.GetResult<Login>() : null;
+        if (login != null)
         {
             OnMessageReceivedAll(transfer);
+            if (login.IsRequestInvalid)
+            {
+                ShowChildState<StateError>().Text.Text = transfer.ToDetailedResultString();
+                return;
+            }
+            Get<StateServerTimeManager>().OnReceivedConnectedResponseObtained(new SD_Connect.Response { UtcDateTimeNow = login.ServerTime.Value });
             OnLoginFinished();
+        }
+        else if (child is StateError)
+        {
+            Finish();
         }
     }
 

@@ -28,7 +28,6 @@ public sealed partial class GameServer
         Data["country"] = Environment.GetEnvironmentVariable("GAME_SERVER_COUNTRY") ?? Data.GetValueOrDefault("country", "--");
         On("GetCountry", form => Answer("country", Data["country"]));
         On("NetworkCalendar", form => Answer("calendar", Data.GetValueOrDefault("calendar", "")));
-        On("GetServerTime", form => Answer());
         Routes["/game"] = AnswerMessage;
     }
 

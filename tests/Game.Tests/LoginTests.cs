@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -35,7 +36,7 @@ namespace Game.Tests
                 .Select(form => string.Join("&", form.Where(f => f.Key != "message" && f.Key != "player").Select(f => f.Key + "=" + f.Value))).ToList();
         }
 
-        private void LogIn()
+        private void LogIn(Func<bool> done = null)
         {
             if (ControlNode.Root == null)
             {
@@ -45,8 +46,7 @@ namespace Game.Tests
             {
                 ControlNode.Root.AddChild(State.Get<StateGameLoginProcedure>());
             }
-            Until(() => State.Get<StateGameMenuMain>().IsActive);
-            Assert.False(State.Get<StateGameLoginProcedure>().IsActive);
+            Until(done ?? (() => State.Get<StateGameMenuMain>().IsActive));
         }
 
         [Fact]
@@ -55,10 +55,15 @@ namespace Game.Tests
             Ear ear = new GameObject("Ear").AddComponent<Ear>();
             Profiles.CurrentProfile.AchProgress.Set("3", 2);
             Profiles.CurrentProfile.Inventory = "bought";
+            server.Data["clock"] = "3600";
             State.Get<IabManager>().PushNonBlocking<StateMessage>();
             LogIn();
 
+            Assert.False(State.Get<StateGameLoginProcedure>().IsActive);
             Assert.Equal(new[] { "Login", "SyncAchievements", "GetChallengesCount", "GetWorldLeaders" }, Transfer.ParseResult<MessageWrapper>().Select(m => m.Name));
+            StateServerTimeManager time = State.Get<StateServerTimeManager>();
+            Assert.True(time.Received);
+            Assert.InRange((time.CurrentServerTimeUtc - DateTime.UtcNow).TotalSeconds, 3599, 3601);
             Assert.Equal(3, State.Get<StateGameMenuFriendDuel>().NewChallenges);
             Assert.Contains(ear.Heard, m => m is StateGameLoginProcedure.GetChallengeResult r && r.NewChallenges == 3);
             Assert.Equal(new[] { "dora", "bob", "anna" }, State.Get<StateWorldLeaders>().Leaders);
@@ -70,16 +75,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterAFailedLoginAchievementsAndLeadersAreParsedButNotTheChallengesAndLeadersAreAskedOnce()
+        public void ARefusedLoginParsesAchievementsAndLeadersButNotTheChallengesShowsTheErrorAndGoesNoFurther()
         {
             Profiles.Login("anna", "wrong");
-            LogIn();
+            LogIn(() => Screen.Contains("Login: wrong password"));
             Assert.True(Transfer.HadError);
             Assert.Equal(0, State.Get<StateGameMenuFriendDuel>().NewChallenges);
             Assert.Equal(5, Profiles.CurrentProfile.AchProgress.Get("7"));
             Assert.Equal(3, State.Get<StateWorldLeaders>().Leaders.Count);
+            Click("OK");
+            Until(() => !State.Get<StateGameLoginProcedure>().IsActive);
+            Frames(5);
+            Assert.False(State.Get<StateGameMenuMain>().IsActive || State.Get<StateServerTimeManager>().Received);
 
-            State.Get<StateGameMenuMain>().Finish();
+            Profiles.Login("anna", "pw");
             LogIn();
             Assert.DoesNotContain(Transfer.ParseResult<MessageWrapper>(), m => m is GetWorldLeaders);
         }
