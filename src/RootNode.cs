@@ -23,10 +23,33 @@ public class RootNode : ControlNode
         get { return UnityEngine.Screen.width; }
     }
 
+    /// <summary>Whether an unhandled exception has shown the fatal error screen.</summary>
+    private bool fatalErrorShown;
+
     public override void Awake()
     {
         base.Awake();
         Root = this;
+        UnityEngine.Application.logMessageReceived += OnLogMessage;
+    }
+
+    private void OnDestroy()
+    {
+        UnityEngine.Application.logMessageReceived -= OnLogMessage;
+    }
+
+    /// <summary>The first unhandled exception the engine reports shows the fatal error screen.</summary>
+    private void OnLogMessage(string message, string stackTrace, UnityEngine.LogType type)
+    {
+        if (type != UnityEngine.LogType.Exception || fatalErrorShown)
+        {
+            return;
+        }
+        fatalErrorShown = true;
+        StateFatalError fatalError = GetNode<StateFatalError>();
+        fatalError.Message = message;
+        fatalError.ExtraMessage = stackTrace;
+        AddChild(fatalError);
     }
 
     private void Start()

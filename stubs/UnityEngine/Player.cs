@@ -253,9 +253,9 @@ namespace UnityEngine
 
         public static event Action<string, string, LogType> logMessageReceived;
 
-        internal static void Report(string message, LogType type)
+        internal static void Report(string message, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(message, "", type);
+            logMessageReceived?.Invoke(message, stackTrace, type);
         }
 
         public static void Quit()
@@ -292,9 +292,11 @@ namespace UnityEngine
             Write(message, LogType.Error);
         }
 
+        /// <summary>Reported as Unity does: "Type: message", with the stack trace apart.</summary>
         public static void LogException(Exception exception)
         {
-            Write(exception, LogType.Exception);
+            Console.Error.WriteLine(LogType.Exception + ": " + exception);
+            Application.Report(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         }
 
         // The log goes to standard error, so that standard output holds only what the frames draw.
@@ -302,7 +304,7 @@ namespace UnityEngine
         {
             string text = message?.ToString() ?? "Null";
             Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text);
-            Application.Report(text, type);
+            Application.Report(text, "", type);
         }
     }
 }

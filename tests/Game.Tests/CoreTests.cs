@@ -72,17 +72,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FatalErrorDrawsBothMessagesOnItsBackground()
+        public void AnUnhandledExceptionShowsTheFatalErrorOnceWithItsMessageAndStackTrace()
         {
-            StartRoot("StateFatalError");
-            StateFatalError fatal = State.Get<StateFatalError>();
-            fatal.Message = "Out of memory";
-            fatal.ExtraMessage = "Restart the game";
+            StartRoot("StateGameMenuActivateSingleTrack");
+            Frames(3);
+            Assert.Equal("<Texture2D>", Player.Lines[0]);
+            Assert.StartsWith("ArgumentNullException: Value cannot be null. (Parameter 'key')\n\n   at ", Player.Lines[1]);
+            Assert.Contains("at Loca.Get(String key)", Player.Lines[1]);
+            Debug.LogException(new InvalidOperationException("later"));
+            Debug.LogError("handled");
             Frames();
-            Assert.Equal(new[] { "<Texture2D>", "Out of memory\n\nRestart the game" }, Player.Lines);
-            fatal.ExtraMessage = null;
-            Frames();
-            Assert.Contains("Out of memory", Player.Lines[1]);
+            Assert.DoesNotContain("later", Screen);
         }
 
         public class VisibilityListener : MonoBehaviour
