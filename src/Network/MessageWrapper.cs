@@ -11,8 +11,6 @@ using System.Text;
 /// </summary>
 public class MessageWrapper
 {
-    public readonly State Owner;
-
     /// <summary>True when no valid reply came: the connection failed or the server refused.</summary>
     public bool IsRequestInvalid;
 
@@ -29,7 +27,6 @@ public class MessageWrapper
 
     public MessageWrapper(State owner)
     {
-        Owner = owner;
     }
 
     /// <summary>The message name the server dispatches on.</summary>

@@ -78,10 +78,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -228,16 +224,6 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSeconds
-    {
-        internal readonly float until;
-
-        public WaitForSeconds(float seconds)
-        {
-            until = Time.time + seconds;
-        }
-    }
-
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -317,8 +303,6 @@ namespace UnityEngine
     public class Texture : Object
     {
         public int width { get; protected set; }
-
-        public int height { get; protected set; }
     }
 
     public class Texture2D : Texture
@@ -328,7 +312,6 @@ namespace UnityEngine
         public Texture2D(int width, int height)
         {
             this.width = width;
-            this.height = height;
             pixels = new Color[width * height];
         }
 

@@ -118,10 +118,6 @@ namespace UnityEngine
 
         private static bool Ready(object waitingFor)
         {
-            if (waitingFor is WaitForSeconds wait)
-            {
-                return Time.time >= wait.until;
-            }
             if (waitingFor is WWW www)
             {
                 return www.isDone;
