@@ -43,9 +43,9 @@ public class AdMaterialSwitcher : MagicBehaviour
         var adsList = Settings.Ads;
         var replacements = new Dictionary<string, Texture>();
 
-        // Without the first pack nothing is swapped at all, even when the second pack holds the
-        // texture.
-        if (!Magic_Application.DlcManager.AvailableDlcs.ContainsKey(first))
+        // Without either pack there is nothing to swap.
+        if (!Magic_Application.DlcManager.AvailableDlcs.ContainsKey(first ?? string.Empty)
+            && !Magic_Application.DlcManager.AvailableDlcs.ContainsKey(second ?? string.Empty))
         {
             return;
         }
@@ -81,7 +81,7 @@ public class AdMaterialSwitcher : MagicBehaviour
                 Log.Debug(LogCat.DIGA, "Trackspecific DLC found: " + tocFileName + " = " + result);
                 texture = result as Texture;
                 // A non-texture asset is still added as null, which blocks later duplicates of
-                // that key and, below, gives matching renderers a copy with no main texture.
+                // that key; matching renderers then keep their material.
                 replacements.Add(key, texture);
             }
             else if (IsToCInList(firstToc, tocFileName = "DLC/" + first + "/" + toc))
@@ -110,7 +110,7 @@ public class AdMaterialSwitcher : MagicBehaviour
             Texture replacement;
             // Renderers that already carry a replaced material match again on a second call only
             // if the new texture keeps the same name.
-            if (replacements.TryGetValue(renderer.sharedMaterial.mainTexture.name, out replacement))
+            if (replacements.TryGetValue(renderer.sharedMaterial.mainTexture.name, out replacement) && replacement != null)
             {
                 Material newMaterial;
                 if (!createdMaterials.TryGetValue(renderer.sharedMaterial, out newMaterial))

@@ -40,9 +40,8 @@ public class DistributionCurveSampler : MonoBehaviour
     {
         if (Singleton != null && urlBuilder != null)
         {
-            // The URL is the key, so queuing the same URL while it is still pending throws on the
-            // duplicate add.
-            Singleton.queue.Add(baseUrl + urlBuilder(), null);
+            // The URL is the key, so the same URL queued while it is still pending is sent once.
+            Singleton.queue.TryAdd(baseUrl + urlBuilder(), null);
             Singleton.DispatchQueueItem();
         }
     }

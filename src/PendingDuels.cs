@@ -57,7 +57,7 @@ public class PendingDuels
     public void AddDuel(string nick, List<Duel> duels)
     {
         // An existing nickname is left unchanged; its duel list is not replaced or merged.
-        if (!PendingDuelsDict.ContainsKey(nick))
+        if (!GetPendingDuels().ContainsKey(nick))
         {
             PendingDuelsDict.Add(nick, duels);
             SerializeDuelSelection();
@@ -71,7 +71,7 @@ public class PendingDuels
     /// <param name="nick">Nickname of user to remove from pending duels list</param>
     public void RemoveDuel(string nick)
     {
-        if (PendingDuelsDict.ContainsKey(nick))
+        if (GetPendingDuels().ContainsKey(nick))
         {
             PendingDuelsDict.Remove(nick);
             SerializeDuelSelection();

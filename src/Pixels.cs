@@ -79,14 +79,14 @@ public class Pixels : State, hU
 
             if (splitStrings2.Length >= 2)
             {
-                parameters.Add(WWW.UnEscapeURL(splitStrings2[0]),
-                    WWW.UnEscapeURL(splitStrings2[1]));
+                parameters[WWW.UnEscapeURL(splitStrings2[0])] =
+                    WWW.UnEscapeURL(splitStrings2[1]);
             }
 
             else if (splitStrings2.Length == 1)
             {
-                parameters.Add(WWW.UnEscapeURL(splitStrings2[0]),
-					string.Empty);
+                parameters[WWW.UnEscapeURL(splitStrings2[0])] =
+					string.Empty;
             }
         }
 

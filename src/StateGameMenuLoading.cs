@@ -85,8 +85,6 @@ public class StateGameMenuLoading : StateLoading
 
         if (ImageLoadingscreen != null)
         {
-            // The flag texture reuses this variable, so a missing flag keeps the loading picture's
-            // texture unless that is null too.
             Texture2D loadingscreen = GetTrackLoadingScreen(mConfig.TrackName);
             if (loadingscreen != null)
             {
@@ -97,15 +95,16 @@ public class StateGameMenuLoading : StateLoading
             trackHintText = GetGameMode() + ", ";
             XmlAppEdition appEdition = Get<GameArgumentsBase>().Edition;
             XmlAppTrack track = appEdition.GetTrack(mConfig.TrackName);
+            Texture2D flag = null;
             if (track != null)
             {
                 string countryFlag = appEdition.GetTrack(mConfig.TrackName).Country;
-                loadingscreen = AssetBundleManager.Load(this, "Gui/Textures/Avatar/Flag/" + countryFlag + ".png", true) as Texture2D;
+                flag = AssetBundleManager.Load(this, "Gui/Textures/Avatar/Flag/" + countryFlag + ".png", true) as Texture2D;
             }
 
-            if (loadingscreen != null)
+            if (flag != null)
             {
-                ImageFlag.Texture = loadingscreen;
+                ImageFlag.Texture = flag;
             }
         }
 

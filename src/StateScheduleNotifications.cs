@@ -155,6 +155,7 @@ public class StateScheduleNotifications : State
         // Set only after every section has run, so a run stopped part-way lets a later Execute
         // schedule again.
         m_ScheduleNotificationsTriggered = true;
+        this.Exit();
         yield break;
     }
 
@@ -214,9 +215,9 @@ public class StateScheduleNotifications : State
         ticker = ticker.Replace("%track%", trackName);
         message = message.Replace("%track%", trackName);
 
-        // The alarm id is "tournamentstart" plus the track bundle name, so two tournaments on one
-        // track share an id.
-        State.GetFromControlNode<PushMessagePluginManager>().ScheduleAlarm(TournamentStartIdentifier + track, diff, ticker, title, message);
+        // The alarm id is "tournamentstart" plus the track bundle name and the entry's id, so two
+        // tournaments on one track get their own alarms.
+        State.GetFromControlNode<PushMessagePluginManager>().ScheduleAlarm(TournamentStartIdentifier + track + activator.Id, diff, ticker, title, message);
 
         return true;
     }

@@ -45,7 +45,7 @@ public class WebViewPluginManager : PluginManager
 				return null;
 		}
 
-		return base.ExecuteAction (name, out result);
+		return base.ExecuteAction (name, out result, args);
 	}
 
 	private static string EscapeJavaScript(string value)

@@ -117,14 +117,6 @@ public partial class XmlDictServerSync
         EntriesLocal[key] = 0;
     }
 
-    public void SetZeroAllThatStartsWith(string prefix)
-    {
-        foreach (string key in GetKeysThatStartsWith(prefix))
-        {
-            SetZero(key);
-        }
-    }
-
     public List<string> GetKeysThatStartsWith(string prefix)
     {
         return EntriesSynced.Dictionary.Keys.Union(EntriesLocal.Dictionary.Keys).Where(k => k.StartsWith(prefix, StringComparison.Ordinal)).ToList();

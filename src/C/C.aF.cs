@@ -113,10 +113,20 @@ namespace C
                 this.sectionTimeLeft = 240.0;
                 global::e.eO.A(LogCat.GAMEPLAY, "CurrentCheckpiont: " + this.nc);
                 // This requires one more bonus time than there are checkpoints. On a mismatch, the
-                // checkpoint is still recorded but no bonus is given.
+                // checkpoint is still recorded and the lap still wraps, but no bonus is given.
                 if (base.Ns.Count != (this.bonusTimes.Count - 1))
                 {
                     global::e.eO.a("Checkpoints.Count != mBonusTimes.Count-1: " + string.Format("CP: {0}, BT: {1}", base.Ns.Count, this.bonusTimes.Count), null);
+                    if (this.nc >= base.Ns.Count)
+                    {
+                        this.nI.a(10.0, false);
+                        this.nc = 0;
+                        this.nD = 0;
+                        this.nd = 0;
+                        this.nE = 0;
+                        this.lapCount++;
+                    }
+
                     return false;
                 }
 

@@ -163,6 +163,8 @@ namespace Game.Tests
             Assert.Equal(new[] { 1562, 1937 }, mismatch.nI.qV.a().LL);
             Assert.Empty(mismatch.Nt);
             Assert.Equal(3.0, mismatch.Nz);
+            Steps(mismatch, 3);
+            Assert.Equal(3, mismatch.nI.qV.a().LL.Count);
             Steps(mismatch, 50);
             Assert.True(mismatch.IsOver);
         }
@@ -211,6 +213,7 @@ namespace Game.Tests
             Pending.AddDuel("bob", new List<Duel> { new Duel { Id = 3, Track = "Peak" } });
             Player.Reset(DataPath);
             Assert.Equal("anna:1Valley&;,2 bob:3Peak", Described(Pending.GetPendingDuels()));
+            Player.Reset(DataPath);
             Pending.RemoveDuel("anna");
             Player.Reset(DataPath);
             Assert.Equal("bob:3Peak", Described(Pending.GetPendingDuels()));

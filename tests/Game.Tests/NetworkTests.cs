@@ -163,6 +163,10 @@ namespace Game.Tests
             Renderer left = Showing(banner), right = Showing(banner), wall = Showing(poster), ground = Showing(snow);
             AdMaterialSwitcher source = new GameObject("Ads").AddComponent<AdMaterialSwitcher>();
 
+            AdMaterialSwitcher.SwitchMaterialsForAds(source, "Missing", "Valley");
+            Assert.Same(AssetBundleManager.GetDLCAsset(source, "DLC/Valley/Banner.png", false), left.sharedMaterial.mainTexture);
+            Assert.Same(poster, wall.sharedMaterial);
+
             AdMaterialSwitcher.SwitchMaterialsForAds(source, AdMaterialSwitcher.DLC_ADS, "Valley");
 
             Assert.NotSame(banner, left.sharedMaterial);

@@ -73,6 +73,9 @@ namespace Game.Tests
         {
             Profiles.Login("anna", "pw");
             Profiles.Login("bob", "pw");
+            Profiles.Login("cara", "pw");
+            Profiles.RemoveProfile(Profiles.FindByNickname("bob"));
+            Assert.Equal("cara", Current.Player.Nickname);
             Profiles.RemoveCurrentProfile();
             Assert.Equal("anna", Current.Player.Nickname);
             Profiles.RemoveCurrentProfile();
@@ -130,7 +133,7 @@ namespace Game.Tests
             Progress.AddProgress(1, 2);
             Assert.Equal(5, Progress.AddProgress(1, 3));
             Assert.Equal(4, Progress.AddProgressEntry(1, new KeyValuePair<string, int>("valley", 4)));
-            Progress.AddProgress(2, 1);
+            Progress.AddProgress(12, 1);
             Progress.AddProgress(7, 1);
             Assert.Equal(4, Progress.GetEntryProgress(1, "valley"));
             Assert.Equal(4, Progress.GetProgressByKey("1_valley"));
@@ -143,7 +146,7 @@ namespace Game.Tests
             Assert.Equal(0, Progress.GetEntryProgress(1, "valley"));
             Progress.ResetProgress(1);
             Assert.Equal(0, Progress.GetProgressById(1));
-            Assert.Equal(1, Progress.GetProgressById(2));
+            Assert.Equal(1, Progress.GetProgressById(12));
             Progress.ClearProgress();
             Assert.Empty(Current.AchProgress.GetMerged().Dictionary);
             Assert.True(File.Exists(Path.Combine(DataPath, "Profiles.bin")));
@@ -161,6 +164,8 @@ namespace Game.Tests
             Assert.True(reloaded.HasTriggeredAchievement(new G.Go(1, 3)));
             Assert.False(reloaded.HasTriggeredAchievement(new G.Go(1, 4)));
             Assert.False(reloaded.HasTriggeredAchievement(new G.Go(2, 1)));
+            reloaded.ClearTempTriggered();
+            Assert.Empty(e.eO.a(reloaded).GetTempTriggeredAchievements());
         }
 
         [Fact]

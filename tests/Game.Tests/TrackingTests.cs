@@ -122,6 +122,7 @@ namespace Game.Tests
             new GameObject("Sampler").AddComponent<DistributionCurveSampler>();
             DistributionCurveSampler.RequestDistribuationCurveSample(() => "&d=1");
             DistributionCurveSampler.RequestDistribuationCurveSample(() => "&d=2");
+            DistributionCurveSampler.RequestDistribuationCurveSample(() => "&d=2");
             Until(() => server.Tracked.Count == 2);
             Assert.Equal(new[] { "&d=1", "&d=2" }, server.Tracked.Select(p => p.Substring(p.Length - 4)));
             server.Dispose();
@@ -205,7 +206,8 @@ namespace Game.Tests
             tournaments[2].TournamentEntityId = tournaments[3].TournamentEntityId = 2;
             edition.GetAppUpdate<XmlInAppBilling>().Articles[0].SaleDefinition.Sales[0].Start = DateTime.UtcNow.AddDays(1);
             List<string> ids = Schedule();
-            Assert.Equal(new[] { "newtracksummit", "newtrackglacier", "tournamentstartsummit", "tournamentstartforest", "salestartskis0", "saleendskis0" }, ids);
+            Assert.Equal(new[] { "newtracksummit", "newtrackglacier", "tournamentstartsummit0", "tournamentstartforest0", "salestartskis0", "saleendskis0" }, ids);
+            Assert.False(State.Get<StateScheduleNotifications>().enabled);
             List<string> texts = State.Get<UserConfigManager>().Config.ScheduledNotifications[4].GetTranslations();
             Assert.Equal(new[] { "Sale: Racing skis 30%25 off", "Sale", "Racing skis: 30%25 off for 48 hours." }, texts);
             Assert.Equal(6, Mentions("native PushMessagePlugin.ScheduleAlarm("));

@@ -66,7 +66,8 @@ namespace App.Achievements
 
         public List<string> GetKeysForId(int id)
         {
-            return this.profile.AchProgress.GetKeysThatStartsWith(string.Empty + id);
+            string idKey = string.Empty + id;
+            return this.profile.AchProgress.GetKeysThatStartsWith(idKey).FindAll(key => key == idKey || key.StartsWith(idKey + KeySeparator, StringComparison.Ordinal));
         }
 
         public void LogProgress()
@@ -123,7 +124,10 @@ namespace App.Achievements
             if (string.IsNullOrEmpty(key))
             {                
                 eO.A(LogCat.ACHIEVEMENTS, "setting complete progress to zero for: " + id);
-                this.profile.AchProgress.SetZeroAllThatStartsWith(string.Empty + id);
+                foreach (string progressKey in this.GetKeysForId(id))
+                {
+                    this.profile.AchProgress.SetZero(progressKey);
+                }
             }
             else
             {

@@ -198,7 +198,10 @@ public class ProfileManager : GameConfigManager<XmlProfiles>
         if (profile == null)
             return;
 
+        int index = Config.ProfilList.IndexOf(profile);
         Config.ProfilList.Remove(profile);
+        if (index >= 0 && index < Config.CurrentProfile)
+            Config.CurrentProfile--;
 
         if (Config.ProfilList.Count > 0)
             Config.CurrentProfile = Config.CurrentProfile % Config.ProfilList.Count;

@@ -45,7 +45,10 @@ namespace Runtime.Splines.CustomData
                 }
                 foreach (var data in category.Values)
                 {
-                    data.DrawGizmo(mSegmentSetup.SubdivPositions[id].Point);
+                    if (data != null)
+                    {
+                        data.DrawGizmo(mSegmentSetup.SubdivPositions[id].Point);
+                    }
                     ++id;
                 }
             }

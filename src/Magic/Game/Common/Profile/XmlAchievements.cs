@@ -61,6 +61,7 @@ namespace Magic.Game.Common.Profile
 			if (tpl != null) {
 				tpl.Clear ();
 			}
+			this.TempTriggered = null;
 		}
 
 		public Dictionary<int, int> GetTempTriggeredAchievements ()
